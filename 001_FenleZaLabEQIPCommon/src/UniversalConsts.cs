@@ -1,0 +1,14 @@
+namespace FenleZa.LabEQIP.Common {
+    public static class UniversalConsts {
+        /// <summary>
+        /// Ten miles times this gives 16.09344 kilometres.
+        /// </summary>
+        public const double KmInMile = 1.609344;
+        public const int MonthsInYear = 12;
+        public const double EarthRadius = 6372.795;
+        /// <summary>
+        /// This equals pi/180, so multiplying degrees by it gives radians.
+        /// </summary>
+        public const double RadToDegrees = 0.017453292519943295;
+    }
+}

@@ -1,0 +1,107 @@
+using System;
+using System.Linq;
+using Vici.CoolStorage;
+
+namespace FenleZa.LabEQIP.Data.Entities
+{
+    /// <summary>
+    /// Per-run totals and averages, one row per test type plus a row with an empty TestType that
+    /// aggregates the others.
+    /// </summary>
+    [MapTo("OptimizationSummary")]
+    public abstract class OptimizationSummary : EntityBase<OptimizationSummary>
+    {
+        [OneToOne(LocalKey = "OptimizationRunId", ForeignKey = "Id"), Prefetch]
+        public abstract OptimizationRun OptimizationRun { get; set; }
+
+
+        public abstract string TestType { get; set; }
+        public abstract double TotalDistance { get; set; }
+        public abstract double AverageDistance { get; set; }
+        public abstract string TotalTime { get; set; }
+        public abstract string AverageTime { get; set; }
+        public abstract double TotalUtilization { get; set; }
+        public abstract double AverageUtilization { get; set; }
+        public abstract double Coverage { get; set; }
+        public abstract int UnassignedSites { get; set; }
+
+        #region Dynamic Properties
+
+        /// <summary>
+        /// Throws if the run link is null.
+        /// </summary>
+        public string OptimizationRunName
+        {
+            get { return OptimizationRun.Name; }
+        }
+
+        public double TotalDistanceInMiles
+        {
+            get
+            {
+                // Distances are stored in kilometres; dividing by 1.609344 gives miles, rounded to
+                // three places, e.g. 16.09344 km reads as 10 miles.
+                return Math.Round(this.TotalDistance / 1.609344, 3);
+            }
+
+            set
+            {
+                // Writing miles stores kilometres, so a value written then read may differ by the
+                // three-place rounding.
+                TotalDistance = value * 1.609344;
+            }
+        }
+
+        public double AverageDistanceInMiles
+        {
+            get
+            {
+                return Math.Round(this.AverageDistance / 1.609344, 3);
+            }
+
+            set
+            {
+                AverageDistance = value * 1.609344;
+            }
+        }
+
+        public UtilizationRange UtilizationRange
+        {
+            get
+            {
+                var run = OptimizationRun;
+                // A summary with a test type reports the min and max utilization over all of the
+                // run's site infos; DefaultIfEmpty makes an empty run yield 0 - 0.
+                if (!string.IsNullOrEmpty(TestType))
+                {
+                    // Site infos are not filtered by this summary's test type, so the range spans
+                    // every test type in the run.
+                    var values = run.OptimizationTestSitesInfos.Select(s => s.Utilization);
+                    var min = values.DefaultIfEmpty(0).Min();
+                    var max = values.DefaultIfEmpty(0).Max();
+
+                    return new UtilizationRange
+                    {
+                        Min = min,
+                        Max = max
+                    };
+                }
+                else
+                {
+                    // The aggregate row takes the widest range of its sibling summaries, skipping
+                    // itself to avoid recursing into its own getter; with no siblings Min throws
+                    // on the empty sequence.
+                    var summaries = run.OptimizationSummaries.Where(s => s.Id != this.Id);
+
+                    return new UtilizationRange
+                    {
+                        Min = summaries.Min(s => s.UtilizationRange.Min),
+                        Max = summaries.Max(s => s.UtilizationRange.Max)
+                    };
+                }
+            }
+        }
+
+        #endregion
+    }
+}

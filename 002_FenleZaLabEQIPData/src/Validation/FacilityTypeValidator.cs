@@ -1,0 +1,17 @@
+using FluentValidation;
+using FenleZa.LabEQIP.Data.Entities;
+using FenleZa.LabEQIP.Common;
+using FenleZa.LabEQIP.Data.Validation.CustomValidators;
+
+namespace FenleZa.LabEQIP.Data.Validation {
+    /// <summary>
+    /// Facility type names are required and must be unique.
+    /// </summary>
+    public class FacilityTypeValidator : AbstractValidator<FacilityType> {
+        public FacilityTypeValidator() {
+            RuleFor(e => e.Name).NotEmpty().WithMessage(string.Format(StringResources.Validation_Required, "Name"));
+            RuleFor(e => e.Name).SetValidator(new UniquePropertyValidator<FacilityType>()).WithMessage(string.Format(StringResources.Validation_Unique, "Name"));
+        }
+    }
+
+}

@@ -1,0 +1,20 @@
+using FluentValidation;
+using FenleZa.LabEQIP.Data.Entities;
+using FenleZa.LabEQIP.Common;
+using FenleZa.LabEQIP.Data.Validation.CustomValidators;
+
+namespace FenleZa.LabEQIP.Data.Validation {
+    /// <summary>
+    /// Optimization run names are required and must be unique.
+    /// </summary>
+    public class OptimizationRunValidator : AbstractValidator<OptimizationRun> {
+        public OptimizationRunValidator() {
+            RuleFor(e => e.Name).NotEmpty().WithMessage(string.Format(StringResources.Validation_Required, "Name"));
+            RuleFor(e => e.Name).SetValidator(new UniquePropertyValidator<OptimizationRun>()).WithMessage(string.Format(StringResources.Validation_Unique, "Name"));
+
+        }
+        
+        
+    }
+
+}

@@ -1,0 +1,12 @@
+using System.Windows.Media;
+
+namespace FenleZa.LabEQIP.Desktop.Core
+{
+	public interface IGeometryCache
+	{
+		/// <summary>
+		/// Supplies a Geometry for a shape name at a given size.
+		/// </summary>
+		Geometry GetGeometry(string shape, double size);
+	}
+}

@@ -1,0 +1,16 @@
+using System.Collections.Generic;
+using FenleZa.LabEQIP.Data.Entities;
+
+namespace FenleZa.LabEQIP.Desktop.Services
+{
+	public interface IMasterDataCache
+	{
+		IList<T> GetFor<T>() where T : EntityBase<T>;
+		/// <summary>
+		/// Variant of GetFor whose list also holds an empty entry.
+		/// </summary>
+		IList<T> GetWithEmptyFor<T>() where T : EntityBase<T>;
+		IList<Filter> GetFiltersFor<T>() where T : EntityBase<T>;
+		IList<Filter> GetFiltersFor(string tableName);
+	}
+}

@@ -1,0 +1,13 @@
+using FenleZa.LabEQIP.Desktop.ViewModel.OutputReport;
+using Microsoft.Practices.ServiceLocation;
+
+namespace FenleZa.LabEQIP.Desktop.Services.Reporting
+{
+	public interface IOutputReportService
+	{
+		/// <summary>
+		/// Compares two networks, one item per compared total.
+		/// </summary>
+		OutputReportComparisonItem[] CompareTotals(INetworkTotals totals1, INetworkTotals totals2);
+	}
+}

@@ -1,0 +1,9 @@
+namespace FenleZa.LabEQIP.Desktop.ViewModel.ScreenViewModels.EditScreen
+{
+    /// <summary>
+    /// Marker type so the grid can render this column as a check box.
+    /// </summary>
+    public class EditScreenCheckBoxColumn : EditScreenColumn
+    {
+    }
+}

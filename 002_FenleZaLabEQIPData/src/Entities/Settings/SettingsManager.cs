@@ -49,7 +49,7 @@ namespace FenleZa.LabEQIP.Data.Entities.Settings
 
         public UnitsOfMeasure Optimization_UnitsOfMeasure
         {
-            get { return GetUnitsOfMeasure(SettingKey.Optimization_UnitsOfMeasure) ?? UnitsOfMeasure.Km; }
+            get { return GetUnitsOfMeasure(SettingKey.Optimization_UnitsOfMeasure) ?? UnitsOfMeasure.Kilometers; }
             set { SetUnitsOfMeasure(SettingKey.Optimization_UnitsOfMeasure, value); }
         }
 

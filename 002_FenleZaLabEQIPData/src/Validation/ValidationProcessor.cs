@@ -22,7 +22,7 @@ namespace FenleZa.LabEQIP.Data.Validation
 		/// those records instead of a storage query.
 		/// </summary>
 		public ValidationProcessor(IEnumerable<TEntity> validationContext) : this() {
-			foreach (var rule in Validator) {
+			foreach (var rule in (AbstractValidator<TEntity>)Validator) {
 				foreach (var propertyValidator in rule.Validators) {
 					var uniquePropertyValidator = propertyValidator as UniquePropertyValidator<TEntity>;
 

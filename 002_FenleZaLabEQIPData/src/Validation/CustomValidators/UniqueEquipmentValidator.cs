@@ -13,7 +13,7 @@ namespace FenleZa.LabEQIP.Data.Validation.CustomValidators
         }
 
         protected override bool IsValid(PropertyValidatorContext context) {
-            var equipment = (Equipment)context.Instance;
+            var equipment = (Equipment)context.InstanceToValidate;
             Equipment item = null;
             // Another equipment with the same name and test type makes the value invalid; the
             // record's own Id is excluded.

@@ -17,7 +17,7 @@ namespace FenleZa.LabEQIP.Data.Validation.CustomValidators
 
         protected override bool IsValid(PropertyValidatorContext context)
         {
-            var entity = (TEntity) context.Instance;
+            var entity = (TEntity) context.InstanceToValidate;
             TEntity item = default(TEntity);
             // Without ItemsSource the query runs against stored rows, excluding the entity's own
             // Id.

@@ -9,7 +9,7 @@ namespace FenleZa.LabEQIP.Desktop.Core
     public class LegendCategoryConverter : IValueConverter
     {
         /// <summary>
-        /// Maps report categories to legend brushes: red for Unknown or VeryHigh use, yellow for
+        /// Maps report categories to legend brushes: red for VeryLow or VeryHigh use, yellow for
         /// Low or High, and lime for the rest.
         /// </summary>
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
@@ -17,7 +17,7 @@ namespace FenleZa.LabEQIP.Desktop.Core
             if(value is EquipmentUtilizationReportCategory)
             {
                 var category = (EquipmentUtilizationReportCategory)value;
-                if (category == EquipmentUtilizationReportCategory.Unknown ||
+                if (category == EquipmentUtilizationReportCategory.VeryLow ||
                    category == EquipmentUtilizationReportCategory.VeryHigh)
                     return Brushes.Red;
 

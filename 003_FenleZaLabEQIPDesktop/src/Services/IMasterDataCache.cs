@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using FenleZa.LabEQIP.Data.Entities;
+using FilterEntity = FenleZa.LabEQIP.Data.Entities.Filter;
 
 namespace FenleZa.LabEQIP.Desktop.Services
 {
@@ -10,7 +11,7 @@ namespace FenleZa.LabEQIP.Desktop.Services
 		/// Variant of GetFor whose list also holds an empty entry.
 		/// </summary>
 		IList<T> GetWithEmptyFor<T>() where T : EntityBase<T>;
-		IList<Filter> GetFiltersFor<T>() where T : EntityBase<T>;
-		IList<Filter> GetFiltersFor(string tableName);
+		IList<FilterEntity> GetFiltersFor<T>() where T : EntityBase<T>;
+		IList<FilterEntity> GetFiltersFor(string tableName);
 	}
 }

@@ -2,9 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Data;
-using FenleZa.LabEQIP.Data.ExtensionMethods;
 using FenleZa.LabEQIP.Data.Entities;
-using FenleZa.LabEQIP.Desktop.Extensions;
+using FilterEntity = FenleZa.LabEQIP.Data.Entities.Filter;
 using FenleZa.LabEQIP.Desktop.ViewModel;
 using Vici.CoolStorage;
 
@@ -18,13 +17,13 @@ namespace FenleZa.LabEQIP.Desktop.Services
     {
         private readonly Dictionary<Type, object> _collections;
         private readonly Dictionary<Type, object> _collectionsWithEmpty;
-        private readonly Dictionary<string, IList<Filter>> _filters;
+        private readonly Dictionary<string, IList<FilterEntity>> _filters;
 
         public MasterDataCache()
         {
             _collections = new Dictionary<Type, object>();
             _collectionsWithEmpty = new Dictionary<Type, object>();
-            _filters = new Dictionary<string, IList<Filter>>();
+            _filters = new Dictionary<string, IList<FilterEntity>>();
         }
 
         public IList<T> GetFor<T>() where T : EntityBase<T>
@@ -59,24 +58,24 @@ namespace FenleZa.LabEQIP.Desktop.Services
             return value as IList<T>;
         }
 
-		public IList<Filter> GetFiltersFor<T>() where T : EntityBase<T>
+		public IList<FilterEntity> GetFiltersFor<T>() where T : EntityBase<T>
 		{
 			// Filters are keyed by the entity's CLR type name, which must equal the stored table
 			// name.
 			return GetFiltersFor(typeof (T).Name);
 		}
 
-		public IList<Filter> GetFiltersFor(string tableName)
+		public IList<FilterEntity> GetFiltersFor(string tableName)
 		{
-			IList<Filter> collection;
+			IList<FilterEntity> collection;
 			if (!_filters.TryGetValue(tableName, out collection))
 			{
-				collection = new CompositeObservableCollection<Filter>(
-					new IList<Filter>[] {new[] {CSObject<Filter>.New()},
-						new EntitiesObservableCollection<Filter>(f => f.TableName == tableName || (f.TableName.StartsWith(tableName) && f.TableName[tableName.Length] == '.'))});
+				collection = new CompositeObservableCollection<FilterEntity>(
+					new IList<FilterEntity>[] {new[] {CSObject<FilterEntity>.New()},
+						new EntitiesObservableCollection<FilterEntity>(f => f.TableName == tableName || (f.TableName.StartsWith(tableName) && f.TableName[tableName.Length] == '.'))});
 				_filters.Add(tableName, collection);
 
-				SetupOrderingForCollection(collection, typeof(Filter));
+				SetupOrderingForCollection(collection, typeof(FilterEntity));
 			}
 			return collection;
 		}
@@ -90,7 +89,7 @@ namespace FenleZa.LabEQIP.Desktop.Services
                 type == typeof(FacilityType) ||
                 type == typeof(Site) ||
                 type == typeof(TestType) ||
-				type == typeof(Filter))
+				type == typeof(FilterEntity))
             {
                 SetupOrdering(collection, "Name");
             }

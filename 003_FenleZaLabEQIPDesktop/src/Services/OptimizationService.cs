@@ -13,6 +13,7 @@ using FenleZa.LabEQIP.Desktop.Services.Classification;
 using Vici.CoolStorage;
 using Centroid = FenleZa.LabEQIP.Desktop.Services.Classification.Centroid;
 using Point = FenleZa.LabEQIP.Desktop.Services.Classification.Point;
+using TimeSpanConverter = FenleZa.LabEQIP.Data.Validation.Converters.TimeSpanConverter;
 
 namespace FenleZa.LabEQIP.Desktop.Services
 {
@@ -177,8 +178,8 @@ namespace FenleZa.LabEQIP.Desktop.Services
         private double ConvertSpeedToKmPerHour(ISettingsManager settingsManager)
         {
             var speed = settingsManager.Optimization_DefaultTransportationSpeed;
-            // Standard units mean miles per hour; 50 mph becomes 80.4672 km/h.
-            if (settingsManager.Optimization_UnitsOfMeasure == UnitsOfMeasure.Standard)
+            // Miles mean miles per hour; 50 mph becomes 80.4672 km/h.
+            if (settingsManager.Optimization_UnitsOfMeasure == UnitsOfMeasure.Miles)
                 speed = speed * MilesToKilometersCoefficient;
 
             return speed;

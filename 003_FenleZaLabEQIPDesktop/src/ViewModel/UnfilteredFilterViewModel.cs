@@ -1,6 +1,5 @@
 using FenleZa.LabEQIP.Common;
 using FenleZa.LabEQIP.Data.Entities;
-using FenleZa.LabEQIP.Desktop.ViewModel.EditMap;
 
 namespace FenleZa.LabEQIP.Desktop.ViewModel
 {

@@ -316,6 +316,12 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel
             return res;
         }
 
+        public void AddRange(IEnumerable<TEntityViewModel> items)
+        {
+            foreach (var item in items)
+                Add(item);
+        }
+
         public void Insert(int index, TEntityViewModel item)
         {
             AddOrUpdateModel(item.Model);

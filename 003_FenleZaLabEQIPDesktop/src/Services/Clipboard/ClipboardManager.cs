@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using FenleZa.LabEQIP.Common;
-using FenleZa.LabEQIP.Common.Extensions;
 using FenleZa.LabEQIP.Data.Entities;
 using Vici.CoolStorage;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using FenleZa.LabEQIP.Common.Extensions;
 using FenleZa.LabEQIP.Data.Entities;
 using Vici.CoolStorage;
 

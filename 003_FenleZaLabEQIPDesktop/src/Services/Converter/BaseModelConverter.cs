@@ -48,7 +48,7 @@ namespace FenleZa.LabEQIP.Desktop.Services.Converter
 				throw new InvalidCastException(string.Format(StringResources.Converter_ModelNotExistsError, typeof(T).Name, value));
 			}
 
-			return base.ConvertFrom(value);
+			return base.ConvertFrom(context, culture, value);
 		}
 
 		public static void Register()

@@ -40,7 +40,7 @@ namespace FenleZa.LabEQIP.Desktop.Services.Reporting
                                          .GroupBy(o => o.Sample)
                                          .Select(g => g.FirstOrDefault()).Where(g=>g!=null).ToList();
                 // Null scores are ignored by Average; if all are null the average is null, giving
-                // Unavailable.
+                // NotAvailable.
                 var avg = lastResults.Select(g => g.Score).DefaultIfEmpty(null).Average();
                 // Sites referring to this test site for the same test type feed the utilization
                 // figure.
@@ -62,8 +62,8 @@ namespace FenleZa.LabEQIP.Desktop.Services.Reporting
                     Latitude = tsi.Site.Latitude.Value,
                     Longitude = tsi.Site.Longitude.Value,
                     AverageScore = avg,
-                    Category = (!avg.HasValue)?EQAPerformanceReportPassCategory.Unavailable:
-                        (avg >= testType.PassingThreshold? (avg.HasValue?EQAPerformanceReportPassCategory.Pass : EQAPerformanceReportPassCategory.Fail) : EQAPerformanceReportPassCategory.Fail),
+                    Category = (!avg.HasValue)?EQAPerformanceReportPassCategory.NotAvailable:
+                        (avg >= testType.PassingThreshold? (avg.HasValue?EQAPerformanceReportPassCategory.Passed : EQAPerformanceReportPassCategory.Failed) : EQAPerformanceReportPassCategory.Failed),
                     CommandParameter = tsi.Site,
                     Utilization = _calculations.GetTestSiteUtilization(testType, tsi.MonthUsage, supportingLabs, supportingEquipments),
                 };

@@ -1,5 +1,5 @@
 using FenleZa.LabEQIP.Desktop.ViewModel.OutputReport;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 
 namespace FenleZa.LabEQIP.Desktop.Services.Reporting
 {

@@ -220,45 +220,37 @@ namespace FenleZa.LabEQIP.Desktop.View.Controls
 			// Zero or negative counts get no slice. Slices are added in the order passed, failed,
 			// not available.
 			if ( control.ScoresPassed > 0 )
-				pieSeries.Slices.Add( new PieSlice
+				pieSeries.Slices.Add( new PieSlice( StringResources.PieChart_Passed, control.ScoresPassed )
 				{
 					IsExploded = true,
-					Fill = OxyColors.LimeGreen,
-					Value = control.ScoresPassed,
-					Label = StringResources.PieChart_Passed
+					Fill = OxyColors.LimeGreen
 				} );
 
 			if ( control.ScoresFailed > 0 )
-				pieSeries.Slices.Add( new PieSlice
+				pieSeries.Slices.Add( new PieSlice( StringResources.PieChart_Failed, control.ScoresFailed )
 				{
 					IsExploded = true,
-					Fill = OxyColors.OrangeRed,
-					Value = control.ScoresFailed,
-					Label = StringResources.PieChart_Failed
+					Fill = OxyColors.OrangeRed
 				} );
 
 			if ( control.ScoresNotAvailable > 0 )
-				pieSeries.Slices.Add( new PieSlice
+				pieSeries.Slices.Add( new PieSlice( StringResources.PieChart_NotAvailable, control.ScoresNotAvailable )
 				{
 					IsExploded = true,
-					Fill = OxyColors.LightGray,
-					Value = control.ScoresNotAvailable,
-					Label = StringResources.PieChart_NotAvailable
+					Fill = OxyColors.LightGray
 				} );
 
 			// When no count is positive, a single placeholder slice with value 1 fills the pie so
 			// the chart is not left blank.
 			if ( !pieSeries.Slices.Any() )
-				pieSeries.Slices.Add( new PieSlice
+				pieSeries.Slices.Add( new PieSlice( StringResources.PieChart_NoResults, 1 )
 				{
 					IsExploded = true,
-					Fill = OxyColors.SkyBlue,
-					Value = 1,
-					Label = StringResources.PieChart_NoResults
+					Fill = OxyColors.SkyBlue
 				} );
 
 			control.Model.Series.Add( pieSeries );
-			control.Model.InvalidatePlot( refreshData: true );
+			control.Model.InvalidatePlot( true );
 		}
 	}
 }

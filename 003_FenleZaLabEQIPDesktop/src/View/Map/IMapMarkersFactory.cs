@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Media;
 using GMap.NET.WindowsPresentation;
-using FenleZa.LabEQIP.Data.Common;
 using FenleZa.LabEQIP.Data.Entities.Interfaces;
 using FenleZa.LabEQIP.Data.Entities.MapLayers;
 using FenleZa.LabEQIP.Desktop.Services.Reporting;

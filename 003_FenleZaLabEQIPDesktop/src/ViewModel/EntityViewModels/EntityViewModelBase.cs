@@ -46,6 +46,8 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.EntityViewModels {
 
         public TEntity Model { get { return _model; } }
 
+        protected EntityViewModelBase() : this(null) { }
+
         protected EntityViewModelBase(TEntity model) {
             _model = model;
             if (model == null) {
@@ -77,7 +79,7 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.EntityViewModels {
         /// Every property change also announces HasErrors, since validation may depend on the new
         /// value. Excluding HasErrors and HasChanges stops endless recursion.
         /// </summary>
-        protected override void RaisePropertyChanged(string propertyName) {
+        public override void RaisePropertyChanged(string propertyName) {
             // Call default
             base.RaisePropertyChanged(propertyName);
 
@@ -89,7 +91,7 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.EntityViewModels {
         /// Sends the expression-based form through the string override, so HasErrors is refreshed
         /// for it as well.
         /// </summary>
-        protected override void RaisePropertyChanged<T>(Expression<Func<T>> propertyExpression) {
+        public override void RaisePropertyChanged<T>(Expression<Func<T>> propertyExpression) {
             var propertyName = GetPropertyName(propertyExpression);
             RaisePropertyChanged(propertyName);
         }

@@ -7,6 +7,7 @@ using System.Windows.Media;
 using GalaSoft.MvvmLight.Ioc;
 using FenleZa.LabEQIP.Data.Entities;
 using FenleZa.LabEQIP.Data.Entities.Interfaces;
+using ISite = FenleZa.LabEQIP.Data.Entities.Interfaces.ISite;
 using FenleZa.LabEQIP.Data.Entities.MapLayers;
 using FenleZa.LabEQIP.Desktop.Services;
 using FenleZa.LabEQIP.Desktop.Services.ShpService;

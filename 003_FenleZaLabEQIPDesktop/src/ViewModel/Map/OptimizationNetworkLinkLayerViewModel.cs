@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Windows.Media;
 using GalaSoft.MvvmLight.Ioc;
 using FenleZa.LabEQIP.Data.Entities;
-using FenleZa.LabEQIP.Data.Entities.Arcs;
 using FenleZa.LabEQIP.Data.Entities.Interfaces;
 using FenleZa.LabEQIP.Data.Entities.MapLayers;
 using FenleZa.LabEQIP.Desktop.Core;
@@ -15,7 +14,6 @@ using FenleZa.LabEQIP.Desktop.ViewModel.Map.Interfaces;
 using System.Windows;
 using System.Collections.ObjectModel;
 using System.Linq;
-using FenleZa.LabEQIP.Desktop.Ui.Elements;
 using System.Collections;
 using Vici.CoolStorage;
 

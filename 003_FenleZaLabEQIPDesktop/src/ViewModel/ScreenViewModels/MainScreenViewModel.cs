@@ -17,7 +17,6 @@ using System.Diagnostics;
 using Microsoft.Win32;
 using System.Windows;
 using FenleZa.LabEQIP.Desktop.ViewModel.ScreenViewModels.EditScreen;
-using FenleZa.LabEQIP.Desktop.ViewModel.ScreenViewModels.EditScreen.Configs;
 
 namespace FenleZa.LabEQIP.Desktop.ViewModel.ScreenViewModels
 {

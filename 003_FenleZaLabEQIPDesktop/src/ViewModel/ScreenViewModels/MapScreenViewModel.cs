@@ -293,7 +293,7 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.ScreenViewModels
             var dialog = new InputDialog(
                 title: StringResources.Map_SaveConfirmation, 
                 question: StringResources.Map_EnterNewName, 
-                answer: newLayerName)
+                defaultAnswer: newLayerName)
             {
                 Owner = Core.UIHelper.GetActiveWindow(),
                 WindowStartupLocation = System.Windows.WindowStartupLocation.CenterOwner

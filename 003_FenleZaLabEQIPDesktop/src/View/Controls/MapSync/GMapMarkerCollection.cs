@@ -6,6 +6,7 @@ using GalaSoft.MvvmLight.Ioc;
 using GMap.NET;
 using GMap.NET.WindowsPresentation;
 using FenleZa.LabEQIP.Data.Entities.Interfaces;
+using ISite = FenleZa.LabEQIP.Data.Entities.Interfaces.ISite;
 using FenleZa.LabEQIP.Desktop.Services.Reporting;
 using FenleZa.LabEQIP.Desktop.Services.ShpService;
 using FenleZa.LabEQIP.Desktop.View.Controls.MapSync.EQAPerformanceLayer;
@@ -206,7 +207,7 @@ namespace FenleZa.LabEQIP.Desktop.View.Controls.MapSync
             var siteLayer = gMapSiteLayer.SiteLayer;
             var gmapMarker = new GMapMarker(new GMap.NET.PointLatLng(site.Latitude.Value, site.Longitude.Value))
                              {
-                                 Shape = new Marker(siteLayer.LayerMarker.GeometryPath, siteLayer.MarkerSize, siteLayer.MarkerColor, site.Name, metadata: siteLayer.GetMetadata(site)),
+                                 Shape = new Marker(siteLayer.LayerMarker.GeometryPath, siteLayer.MarkerSize, siteLayer.MarkerColor, site.Name, siteLayer.ShowSiteNames, siteLayer.GetMetadata(site), null),
                                  ZIndex = (int)siteLayer.Order
                              };
             gMapSiteLayer.Markers.Add(new GMapSiteMarker(site, gmapMarker));

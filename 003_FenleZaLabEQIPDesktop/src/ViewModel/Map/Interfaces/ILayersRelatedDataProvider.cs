@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Windows.Media;
 using FenleZa.LabEQIP.Data.Entities;
 using FenleZa.LabEQIP.Data.Entities.MapLayers;
-using FenleZa.LabEQIP.Data.Enums;
 using FenleZa.LabEQIP.Desktop.ViewModel.ScreenViewModels;
 
 namespace FenleZa.LabEQIP.Desktop.ViewModel.Map.Interfaces

@@ -4,8 +4,8 @@ using System.ComponentModel;
 using System.Windows.Media;
 using FenleZa.LabEQIP.Data.Entities;
 using FenleZa.LabEQIP.Data.Entities.Interfaces;
+using ISite = FenleZa.LabEQIP.Data.Entities.Interfaces.ISite;
 using FenleZa.LabEQIP.Data.Entities.MapLayers;
-using FenleZa.LabEQIP.Data.Enums;
 
 namespace FenleZa.LabEQIP.Desktop.ViewModel.Map.Interfaces
 {

@@ -1,7 +1,6 @@
 using System;
 using FenleZa.LabEQIP.Data.Entities;
 using FenleZa.LabEQIP.Data.Entities.Settings;
-using FenleZa.LabEQIP.Data.Resources;
 using FenleZa.LabEQIP.Desktop.Services;
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -869,15 +868,15 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.ScreenViewModels.EditScreen {
                 // Settings are read each time the property is read, so changing the unit setting
                 // takes effect on the next screen built, not on one already open.
                 var settings = SimpleIoc.Default.GetInstance<ISettingsManager>();
-                // Metric shows Distance in km and US shows DistanceInMiles. Any other value of
+                // Kilometers shows Distance and Miles shows DistanceInMiles. Any other value of
                 // UnitsOfMeasure adds no distance column at all.
-                if (settings.Optimization_UnitsOfMeasure == UnitsOfMeasure.Metric) {
+                if (settings.Optimization_UnitsOfMeasure == UnitsOfMeasure.Kilometers) {
                     config.Columns.Add(new EditScreenColumn {
                         Header = "Distance (km)",
                         BindingProperty = type.GetProperty("Distance")
                     });
 
-                } else if (settings.Optimization_UnitsOfMeasure == UnitsOfMeasure.US) {
+                } else if (settings.Optimization_UnitsOfMeasure == UnitsOfMeasure.Miles) {
                     config.Columns.Add(new EditScreenColumn {
                         Header = "Distance (miles)",
                         BindingProperty = type.GetProperty("DistanceInMiles")
@@ -940,16 +939,16 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.ScreenViewModels.EditScreen {
                 });
 
                 // This follows the same unit switch as the results grid. A value of UnitsOfMeasure
-                // outside Metric and US leaves out the speed column.
+                // outside Kilometers and Miles leaves out the speed column.
                 var settings = SimpleIoc.Default.GetInstance<ISettingsManager>();
-                if (settings.Optimization_UnitsOfMeasure == UnitsOfMeasure.Metric) {
+                if (settings.Optimization_UnitsOfMeasure == UnitsOfMeasure.Kilometers) {
                     config.Columns.Add(new EditScreenColumn {
                         Header = "Transportation Speed (km/h)",
                         IsReadOnly = true,
                         BindingProperty = type.GetProperty("TransportationSpeed")
                     });
                     
-                } else if (settings.Optimization_UnitsOfMeasure == UnitsOfMeasure.US) {
+                } else if (settings.Optimization_UnitsOfMeasure == UnitsOfMeasure.Miles) {
                     config.Columns.Add(new EditScreenColumn {
                         Header = "Transportation Speed (miles/h)",
                         IsReadOnly = true,

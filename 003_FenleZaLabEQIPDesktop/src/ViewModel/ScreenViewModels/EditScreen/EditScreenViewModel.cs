@@ -13,7 +13,6 @@ using FenleZa.LabEQIP.Data.Entities;
 using FenleZa.LabEQIP.Desktop.Core;
 using FenleZa.LabEQIP.Desktop.Services.Clipboard;
 using FenleZa.LabEQIP.Desktop.Services.IOServices;
-using FenleZa.LabEQIP.Desktop.ViewModel.ScreenViewModels.UpdateColumnScreen;
 using Microsoft.Win32;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;

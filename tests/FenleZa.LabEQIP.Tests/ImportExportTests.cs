@@ -4,6 +4,7 @@ namespace FenleZa.LabEQIP.Tests
     using System.Collections.Generic;
     using System.IO;
     using System.Linq;
+    using FenleZa.LabEQIP.Common;
     using FenleZa.LabEQIP.Data.Entities;
     using FenleZa.LabEQIP.Desktop.Core;
     using FenleZa.LabEQIP.Desktop.Services.IOServices;
@@ -132,7 +133,7 @@ namespace FenleZa.LabEQIP.Tests
             {
                 var sheet = package.Workbook.Worksheets.First();
                 Assert.Null(sheet.Cells[2, 1].Comment);
-                Assert.NotNull(sheet.Cells[3, 1].Comment);
+                Assert.Equal(string.Format(StringResources.Validation_Unique, "Name"), sheet.Cells[3, 1].Comment.Text);
             }
         }
     }

@@ -92,7 +92,7 @@ namespace FenleZa.LabEQIP.Desktop.Services.IOServices
 						Errors.Add(new FileImportError {
 								Row = index,
 								Column = i + 1,
-								Message = instance[propName]
+								Message = ValidationProcessor.GetErrorsMessage(instance, propName)
 						});
 				} catch (Exception e) {
 					Errors.Add(new FileImportError { Row = index, Column = i + 1, Message = e.Message });

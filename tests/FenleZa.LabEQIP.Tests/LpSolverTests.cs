@@ -13,7 +13,9 @@ namespace FenleZa.LabEQIP.Tests
     /// <summary>
     /// The assignment of sites to test sites as the optimisation runs it: GapSolver builds the
     /// integer programme and LpSolver solves it through the native lp_solve library.
+    /// In the database collection: the optimisation tests also set the container's folders.
     /// </summary>
+    [Collection("Database")]
     public class LpSolverTests : IDisposable
     {
         private readonly TemporaryFolders _folders = new TemporaryFolders();

@@ -116,12 +116,12 @@ namespace FenleZa.LabEQIP.Desktop.Services
                     // Point weights are shared across test types, so they must be reset before
                     // each Classify call. With no capacity constraint, every weight is 0.
                     SetPointTestCounts(_points, _sites, testType);
-                    var result = _gapSolver.Classify(_points, testTypeSites);
 
                     using (var transaction = new CSTransaction(IsolationLevel.ReadCommitted))
                     {
                         try
                         {
+                            var result = _gapSolver.Classify(_points, testTypeSites);
                             FireSolveProgress(new SolveProgressEventArgs(
                                 SolvingSteps.StoringResults,
                                 StringResources.StoringResults));

@@ -35,7 +35,7 @@ namespace FenleZa.LabEQIP.Desktop.Services.Reporting {
 
                     // All counts equal: every marker gets the minimum size.
                     if (Math.Abs(max - min) < double.Epsilon) {
-                        size = DefaultMinSize;
+                        size = minSize = DefaultMinSize;
                     } else {
                         size = ((site.Patients - min) / (max - min) * (maxSize - minSize)) + minSize;
                         // Snaps the size to 10% steps of the size range, e.g. a position of 43%

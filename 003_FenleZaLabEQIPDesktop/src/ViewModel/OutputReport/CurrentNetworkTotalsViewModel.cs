@@ -110,8 +110,8 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.OutputReport {
       // With no sites the range keeps its previous value, because it is only replaced when data
       // exists.
       if (displayData.Any()) {
-        var min = displayData.Select(ts => ts.CurrentLoad).Min();
-        var max = displayData.Select(ts => ts.CurrentLoad).Max();
+        var min = displayData.Select(ts => ts.Utilization).Min();
+        var max = displayData.Select(ts => ts.Utilization).Max();
         UtilizationRange = new UtilizationRange {Min = min, Max = max};
         _isTestSitesEmpty = false;
       }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -17,14 +16,15 @@ namespace FenleZa.LabEQIP.Desktop.View.Controls
     /// <summary>
     /// Writes a chart to a PNG, PDF or SVG file, or its visible data to the clipboard. A missing
     /// chart, or one without series, raises ArgumentNullException, which callers report as an
-    /// empty chart. With openFile set, the written file is opened in its associated program.
+    /// empty chart. The last argument of the file exports is false at every call and changes
+    /// nothing.
     /// </summary>
     public static class ChartExport
     {
         /// <summary>
         /// Saves the chart as it appears on screen, at 96 DPI.
         /// </summary>
-        public static void ExportToPng(PlotView plotView, string fileName, bool openFile)
+        public static void ExportToPng(PlotView plotView, string fileName, bool reserved)
         {
             // Only checks that the chart has series: the bitmap is taken from the control.
             GetModel(plotView);
@@ -46,30 +46,29 @@ namespace FenleZa.LabEQIP.Desktop.View.Controls
             {
                 encoder.Save(stream);
             }
-            Open(fileName, openFile);
         }
 
         /// <summary>
         /// The page takes the chart's on-screen size, one point per unit.
         /// </summary>
-        public static void ExportToPdf(PlotView plotView, string fileName, bool openFile)
+        public static void ExportToPdf(PlotView plotView, string fileName, bool reserved)
         {
+            PlotModel model = GetModel(plotView);
             var exporter = new PdfExporter { Width = plotView.ActualWidth, Height = plotView.ActualHeight };
             using (var stream = File.Create(fileName))
             {
-                exporter.Export(GetModel(plotView), stream);
+                exporter.Export(model, stream);
             }
-            Open(fileName, openFile);
         }
 
-        public static void ExportToSvg(PlotView plotView, string fileName, bool openFile)
+        public static void ExportToSvg(PlotView plotView, string fileName, bool reserved)
         {
+            PlotModel model = GetModel(plotView);
             var exporter = new SvgExporter { Width = plotView.ActualWidth, Height = plotView.ActualHeight };
             using (var stream = File.Create(fileName))
             {
-                exporter.Export(GetModel(plotView), stream);
+                exporter.Export(model, stream);
             }
-            Open(fileName, openFile);
         }
 
         /// <summary>
@@ -145,12 +144,6 @@ namespace FenleZa.LabEQIP.Desktop.View.Controls
         private static KeyValuePair<string, double> Row(string label, double value)
         {
             return new KeyValuePair<string, double>(label, value);
-        }
-
-        private static void Open(string fileName, bool openFile)
-        {
-            if (openFile)
-                Process.Start(fileName);
         }
     }
 }

@@ -108,6 +108,22 @@ namespace FenleZa.LabEQIP.Tests
         }
 
         [Fact]
+        public void DeletingAFacilityTypeThatASiteUsesIsRefusedAndTheSiteKeepsIt()
+        {
+            var facilityType = FacilityType.New();
+            facilityType.Name = "Hospital FK";
+            NewSite("FK1", facilityType, null).Save();
+
+            using (var context = new CSTransaction(IsolationLevel.ReadCommitted))
+            {
+                Assert.ThrowsAny<Exception>(() => facilityType.Delete());
+                context.Rollback();
+            }
+
+            Assert.Equal("Hospital FK", Site.ReadFirst("Code = @Code", "@Code", "FK1").FacilityType.Name);
+        }
+
+        [Fact]
         public void TestSitesInfoLinksSiteAndTestTypeAndResultsFilterThroughRelations()
         {
             var testType = TestType.New();

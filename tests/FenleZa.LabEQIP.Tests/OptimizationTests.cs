@@ -62,11 +62,11 @@ namespace FenleZa.LabEQIP.Tests
             return site;
         }
 
-        private void NewTestSite(string name, double longitude, double equipmentThroughput)
+        private void NewTestSite(string name, double longitude, double equipmentThroughput, TestType testType = null)
         {
             var info = TestSitesInfo.New();
             info.Site = NewSite(name, longitude, 0);
-            info.TestType = _cd4;
+            info.TestType = testType ?? _cd4;
             info.PrimaryEquip = Equipment.New();
             info.PrimaryEquip.Name = "Analyser " + name;
             info.PrimaryEquip.MaxThroughput = equipmentThroughput;
@@ -84,7 +84,7 @@ namespace FenleZa.LabEQIP.Tests
         /// the stored test sites that are not excluded, and waits for its worker. The screen hears of
         /// the end through WPF's dispatcher; here the worker posts its completion to the test.
         /// </summary>
-        private (OptimizationRun Run, RunWorkerCompletedEventArgs Completion) Optimize(OptimizationService service = null, Action whileRunning = null)
+        private (OptimizationRun Run, RunWorkerCompletedEventArgs Completion) Optimize(OptimizationService service = null, Action whileRunning = null, params TestType[] testTypes)
         {
             service = service ?? NewService();
             var run = OptimizationRun.New();
@@ -100,7 +100,7 @@ namespace FenleZa.LabEQIP.Tests
             SynchronizationContext.SetSynchronizationContext(completion);
             try
             {
-                service.DoTestSiteAssignmentsAsync(message => { }, run, TestSitesInfo.List().Where(ts => !ts.IsExcluded), _cd4);
+                service.DoTestSiteAssignmentsAsync(message => { }, run, TestSitesInfo.List().Where(ts => !ts.IsExcluded), testTypes.Length > 0 ? testTypes : new[] { _cd4 });
             }
             finally
             {
@@ -153,6 +153,23 @@ namespace FenleZa.LabEQIP.Tests
             }
             var testSites = OptimizationTestSitesInfo.List("OptimizationRun = @OptimizationRun", "@OptimizationRun", run);
             Assert.Equal(new[] { "A 528 400", "B 2640 200" }, testSites.Select(t => $"{t.TestSiteName} {t.MaxThroughput} {t.CurrentThroughput}").OrderBy(t => t));
+        }
+
+        [Fact]
+        public void RunOverTwoTestTypesStoresOneTotalRowAndEachTypesRangeSpansItsOwnTestSites()
+        {
+            var viralLoad = TestType.New();
+            viralLoad.Name = "Viral Load";
+            NewTestSite("C", 0.3, 100, viralLoad);
+
+            var (run, completion) = Optimize(testTypes: new[] { _cd4, viralLoad });
+
+            // Viral Load: 300 tests a year for 26400 at C; CD4 as above, A 75.76 % and B 7.58 % used.
+            Assert.Null(completion.Result);
+            var summaries = OptimizationSummary.List("OptimizationRun = @OptimizationRun", "@OptimizationRun", run).ToArray();
+            Assert.Equal(new[] { "CD4", "Viral Load", null }, summaries.Select(s => s.TestType));
+            Assert.Equal(new[] { "7.58-75.76", "1.14-1.14", "1.14-75.76" },
+                summaries.Select(s => FormattableString.Invariant($"{s.UtilizationRange.Min:0.00}-{s.UtilizationRange.Max:0.00}")));
         }
 
         [Fact]

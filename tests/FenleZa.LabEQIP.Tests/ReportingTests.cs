@@ -349,14 +349,14 @@ namespace FenleZa.LabEQIP.Tests
 
             // Each CD4 link spans one degree of the equator: 133.472 km with the circuity of 1.2,
             // 3h 20m at 40 km/h. Two of six sites are covered; labs A, B, D are 20, 80, 0 % used.
-            // The run's range takes all its test sites, EID's included.
+            // The run's range takes its CD4 test sites only, not EID's.
             Assert.Equal(new[]
                 {
                     "Total Distance|266.94|200.00|False|-25.08 %",
                     "Average Distance|133.47|100.00|False|-25.08 %",
                     "Total Time|6h 40m |8h|True|+20.00 %",
                     "Average Time|3h 20m |4h|True|+20.00 %",
-                    "Utilization Range|0.00 % - 80.00 %|30.00 % - 95.00 %|False|",
+                    "Utilization Range|0.00 % - 80.00 %|30.00 % - 70.00 %|False|",
                     "Average Utilization|33.33 %|45.00 %|False|+35.00 %",
                     "Coverage|33.33 %|50.00 %|False|+50.00 %",
                     "Unassigned Sites|4|4||+0.00 %"

@@ -70,13 +70,11 @@ namespace FenleZa.LabEQIP.Data.Entities
             get
             {
                 var run = OptimizationRun;
-                // A summary with a test type reports the min and max utilization over all of the
-                // run's site infos; DefaultIfEmpty makes an empty run yield 0 - 0.
+                // A summary with a test type reports the min and max utilization over the run's site
+                // infos of that test type; DefaultIfEmpty makes an empty one yield 0 - 0.
                 if (!string.IsNullOrEmpty(TestType))
                 {
-                    // Site infos are not filtered by this summary's test type, so the range spans
-                    // every test type in the run.
-                    var values = run.OptimizationTestSitesInfos.Select(s => s.Utilization);
+                    var values = run.OptimizationTestSitesInfos.Where(s => s.TestType == TestType).Select(s => s.Utilization);
                     var min = values.DefaultIfEmpty(0).Min();
                     var max = values.DefaultIfEmpty(0).Max();
 

@@ -130,9 +130,6 @@ namespace FenleZa.LabEQIP.Desktop.Services
                             // Dictionary.Add throws on a repeated key, so a test type name passed
                             // twice lands in the catch and ends the whole run with that message.
                             if (result.UnclassifiedPoints.Any()) notClassifiedSites.Add(testType.Name, result.UnclassifiedPoints.Count());
-                            // A total summary is written after every test type and sees every
-                            // summary so far, so a run over three types stores three total rows.
-                            CreateTotalSummary(run, allSummaries);
 
                             transaction.Commit();
                         }
@@ -146,6 +143,9 @@ namespace FenleZa.LabEQIP.Desktop.Services
                     }
                 }
             }
+
+            // One total summary per run, written after the last test type from all of its summaries.
+            if (allSummaries.Count > 0) CreateTotalSummary(run, allSummaries);
 
             if (notClassifiedSites.Count > 0)
             {

@@ -43,9 +43,9 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.OutputReport {
         UnassignedSites = summary.UnassignedSites;
 
         OptimizationRun optimizationRun = summary.OptimizationRun;
-        // The range is taken from all the run's test sites whatever testType was passed, while the
-        // other totals follow the filter.
-        var utilizations = optimizationRun.OptimizationTestSitesInfos.Select(s => s.Utilization);
+        // The range is taken from the run's test sites of the chosen test type, or all of them
+        // without one, as the other totals follow the filter.
+        var utilizations = optimizationRun.OptimizationTestSitesInfos.Where(s => testType == null || s.TestType == testType.Name).Select(s => s.Utilization);
         // DefaultIfEmpty gives a 0 to 0 range for a run without test sites instead of throwing.
         var min = utilizations.DefaultIfEmpty().Min();
         var max = utilizations.DefaultIfEmpty().Max();

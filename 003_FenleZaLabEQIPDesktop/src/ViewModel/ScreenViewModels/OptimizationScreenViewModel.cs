@@ -189,7 +189,11 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.ScreenViewModels
 		private void StoreSettings(OptimizationRun run)
 		{
 			run.CircuityFactor = _settingsManager.Optimization_CircuityFactor;
-			run.TransportationSpeed = _settingsManager.Optimization_DefaultTransportationSpeed;
+			// The run holds the speed in km/h; under Miles the setting is in mph.
+			if (_settingsManager.Optimization_UnitsOfMeasure == UnitsOfMeasure.Miles)
+				run.TransportationSpeedInMiles = _settingsManager.Optimization_DefaultTransportationSpeed;
+			else
+				run.TransportationSpeed = _settingsManager.Optimization_DefaultTransportationSpeed;
 			run.CutOff = _settingsManager.Optimization_CutOff;
 			run.HivPrevalencePercent = _settingsManager.Optimization_HivPrevalencePercent;
 

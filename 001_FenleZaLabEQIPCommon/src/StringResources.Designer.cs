@@ -96,7 +96,7 @@ namespace FenleZa.LabEQIP.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to In the file {0}, row:{1}, value:{2}, cannot be converted to boolean.
+        ///   Looks up a localized string similar to Value cannot be converted to boolean.
         /// </summary>
         public static string Converter_BooleanError {
             get {
@@ -105,7 +105,7 @@ namespace FenleZa.LabEQIP.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to In the file {0}, row:{1}, value:{2}, cannot be converted to date time.
+        ///   Looks up a localized string similar to Value cannot be converted to date time.
         /// </summary>
         public static string Converter_DateTimeError {
             get {
@@ -123,7 +123,7 @@ namespace FenleZa.LabEQIP.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to In the file {0}, row:{1}, value:{2}, cannot be converted to integer.
+        ///   Looks up a localized string similar to Value cannot be converted to integer.
         /// </summary>
         public static string Converter_NumberError {
             get {
@@ -304,7 +304,7 @@ namespace FenleZa.LabEQIP.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to {0} import has ended. 
+        ///   Looks up a localized string similar to Import has ended. 
         ///Do you want to import next?.
         /// </summary>
         public static string Edit_ImportLastFileQst {
@@ -314,7 +314,7 @@ namespace FenleZa.LabEQIP.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Import {0}.
+        ///   Looks up a localized string similar to Import.
         /// </summary>
         public static string Edit_ImportService {
             get {
@@ -323,7 +323,7 @@ namespace FenleZa.LabEQIP.Common {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to {0} imported successfully..
+        ///   Looks up a localized string similar to Imported successfully..
         /// </summary>
         public static string Edit_ImportSuccessful {
             get {

@@ -7,9 +7,11 @@ namespace FenleZa.LabEQIP.Tests
     using FenleZa.LabEQIP.Common;
     using FenleZa.LabEQIP.Data.Entities;
     using FenleZa.LabEQIP.Desktop.Core;
+    using FenleZa.LabEQIP.Desktop.Services.Converter;
     using FenleZa.LabEQIP.Desktop.Services.IOServices;
     using FenleZa.LabEQIP.Desktop.ViewModel.ScreenViewModels.EditScreen;
     using OfficeOpenXml;
+    using Vici.CoolStorage;
     using Xunit;
 
     /// <summary>
@@ -99,6 +101,76 @@ namespace FenleZa.LabEQIP.Tests
             Assert.Equal(kept.Id, merged["Merge kept"].Id);
             Assert.Equal(2, merged["Merge kept"].PassingThreshold);
             Assert.Equal("old", merged["Merge kept"].Description);
+        }
+
+        [Fact]
+        public void EquipmentExportedToExcelImportsBackUnchanged()
+        {
+            // The columns of Configs.EquipmentsScreenConfig.
+            var columns = new IColumnInfo[]
+            {
+                new EditScreenColumn { Header = "Equipment Name", BindingProperty = typeof(Equipment).GetProperty("Name") },
+                new EditScreenColumn { Header = "Test Type", BindingProperty = typeof(Equipment).GetProperty("TestType") },
+                new EditScreenColumn { Header = "Daily max throughput", BindingProperty = typeof(Equipment).GetProperty("MaxThroughput") }
+            };
+            // Test types are written and read by name, as the Bootstrapper registers it.
+            BaseModelConverter<TestType>.Register();
+            var testType = NewTestType("Equipment type", "", 1);
+            foreach (var name in new[] { "Analyser A", "Analyser B" })
+            {
+                var equipment = Equipment.New();
+                equipment.Name = name;
+                equipment.TestType = testType;
+                equipment.MaxThroughput = 10;
+                equipment.Save();
+            }
+            Func<string[]> stored = () => Equipment.List().Select(e => $"{e.Id} {e.Name} {e.TestType.Name} {e.MaxThroughput}").OrderBy(e => e).ToArray();
+            var before = stored();
+            var fileName = Path.Combine(_folder, "Equipment.xlsx");
+            new ExcelExport().Export(fileName, Equipment.List(), columns, "Equipment");
+
+            var imported = new ExcelImport<Equipment>().Import(fileName, columns);
+
+            Assert.True(new MergeService<Equipment>().DoMerge(imported, columns.Select(c => c.BindingProperty.Name)));
+            Assert.Equal(before, stored());
+        }
+
+        [Fact]
+        public void ABadCellOfAWorkbookSheetFailsTheWholeImportAndMarksTheErrorsCopy()
+        {
+            NewTestType("Workbook kept", "", 1).Save();
+            var fileName = Path.Combine(_folder, "Workbook.xlsx");
+            // The stored test types and a new one whose threshold is "high".
+            var rows = TestType.List().Concat(new[] { NewTestType("Workbook new", "", 1) }).ToList();
+            new ExcelExport().Export(fileName, rows, Columns, "TestType");
+            using (var package = new ExcelPackage(new FileInfo(fileName)))
+            {
+                package.Workbook.Worksheets["TestType"].Cells[rows.Count + 1, 3].Value = "high";
+                package.Save();
+            }
+            var before = Texts(TestType.List()).OrderBy(t => t).ToArray();
+            var copy = Path.Combine(_folder, "Workbook copy.xlsx");
+            File.Copy(fileName, copy);
+
+            // As DatabaseHelper imports the TestType sheet of a workbook: the sheet's errors and the
+            // merge's result both count, and a failed import is rolled back.
+            bool result;
+            using (var transaction = new CSTransaction(System.Data.IsolationLevel.ReadCommitted))
+            using (var package = new ExcelPackage(new FileInfo(copy), true))
+            {
+                var import = new ExcelImport<TestType>();
+                var items = import.Import(fileName, package, Columns, "TestType");
+                if (import.HasErrors)
+                    import.HighlightErrors(copy, "TestType");
+                result = new TestTypeMergeService().DoMerge(items, Columns.Select(c => c.BindingProperty.Name)) && !import.HasErrors;
+                if (!result)
+                    transaction.Rollback();
+            }
+
+            Assert.False(result);
+            Assert.Equal(before, Texts(TestType.List()).OrderBy(t => t));
+            using (var package = new ExcelPackage(new FileInfo(copy)))
+                Assert.NotNull(package.Workbook.Worksheets["TestType"].Cells[rows.Count + 1, 3].Comment);
         }
 
         [Fact]

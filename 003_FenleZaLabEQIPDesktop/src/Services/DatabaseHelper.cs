@@ -294,8 +294,9 @@ namespace FenleZa.LabEQIP.Desktop.Services
                 importService.HighlightErrors(_copyFilePath, config.TableName);
                 result = false;
             }
+            // The sheet's errors count beside the merge's result.
             if (mergeService != null)
-                return mergeService.DoMerge(items, config.Columns.Where(c => !c.IsReadOnly).Select(c => c.BindingProperty.Name));
+                return mergeService.DoMerge(items, config.Columns.Where(c => !c.IsReadOnly).Select(c => c.BindingProperty.Name)) && result;
 
             foreach (T item in items)
             {

@@ -15,7 +15,7 @@ using FenleZa.LabEQIP.Desktop.Services.Clipboard;
 using FenleZa.LabEQIP.Desktop.Services.IOServices;
 using Microsoft.Win32;
 using GalaSoft.MvvmLight;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Ioc;
 using NLog;
 using FenleZa.LabEQIP.Desktop.ViewModel.EntityViewModels;

@@ -12,7 +12,7 @@ namespace FenleZa.LabEQIP.Common
     {
         private const string AppFolderName = "LabEQIP";
         private const string DBFileName = "data.sqlite";
-        private const string HelpFile = "Help.chm";
+        private const string HelpFile = "Help.html";
 
         public string AppInstalledFolder
         {

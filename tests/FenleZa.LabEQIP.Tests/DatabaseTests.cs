@@ -35,6 +35,9 @@ namespace FenleZa.LabEQIP.Tests
                 .Select(a => (string)a.ConstructorArguments[0].Value);
             Assert.Equal(mappedTables.OrderBy(n => n), TableNames().OrderBy(n => n));
             Assert.Equal(new DateTime(2020, 1, 1), new SettingsManager().System_DatabaseVersion);
+            var testTypes = TestType.List().ToList();
+            Assert.Equal(new[] { "CD4", "Viral Load", "EID" }, testTypes.Select(t => t.Name));
+            Assert.True(testTypes[0].IsCD4 && testTypes[1].IsViralLoad && testTypes[2].IsEID);
         }
 
         [Fact]

@@ -30,7 +30,7 @@ namespace FenleZa.LabEQIP.Tests
         public string BackupFolderAuto => AppDataFolder;
         public string BackupFolderUser => AppDataFolder;
         public string ThumbnailsFolder => AppDataFolder;
-        public string HelpFileName => Path.Combine(AppInstalledFolder, "Help.chm");
+        public string HelpFileName => Path.Combine(AppInstalledFolder, "Help.html");
     }
 
     /// <summary>

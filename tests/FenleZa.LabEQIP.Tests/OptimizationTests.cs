@@ -26,7 +26,7 @@ namespace FenleZa.LabEQIP.Tests
         private readonly DatabaseFixture _database = new DatabaseFixture();
         private readonly TemporaryFolders _folders = new TemporaryFolders();
         private readonly SettingsManager _settings = new SettingsManager();
-        private readonly TestType _cd4 = TestType.New();
+        private readonly TestType _cd4 = TestType.ReadFirst("Name = @Name", "@Name", "CD4");
 
         public OptimizationTests()
         {
@@ -34,7 +34,6 @@ namespace FenleZa.LabEQIP.Tests
             SimpleIoc.Default.Unregister<IAppDataFolderManager>();
             SimpleIoc.Default.Register<IAppDataFolderManager>(() => _folders);
 
-            _cd4.Name = "CD4";
             NewTestSite("A", 0, 2);
             NewSite("S1", 0.1, 100);
             NewSite("S2", 0.2, 100);
@@ -158,8 +157,7 @@ namespace FenleZa.LabEQIP.Tests
         [Fact]
         public void RunOverTwoTestTypesStoresOneTotalRowAndEachTypesRangeSpansItsOwnTestSites()
         {
-            var viralLoad = TestType.New();
-            viralLoad.Name = "Viral Load";
+            var viralLoad = TestType.ReadFirst("Name = @Name", "@Name", "Viral Load");
             NewTestSite("C", 0.3, 100, viralLoad);
 
             var (run, completion) = Optimize(testTypes: new[] { _cd4, viralLoad });

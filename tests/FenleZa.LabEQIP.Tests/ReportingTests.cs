@@ -111,9 +111,10 @@ namespace FenleZa.LabEQIP.Tests
             SimpleIoc.Default.Register(factory);
         }
 
+        /// <summary>A new database holds CD4, Viral Load and EID already: those are taken.</summary>
         private static TestType NewTestType(string name, double passingThreshold)
         {
-            var testType = TestType.New();
+            var testType = TestType.ReadFirst("Name = @Name", "@Name", name) ?? TestType.New();
             testType.Name = name;
             testType.PassingThreshold = passingThreshold;
             testType.Save();
@@ -377,7 +378,7 @@ namespace FenleZa.LabEQIP.Tests
         {
             var chart = new TestSitesDistributionChartViewModel();
 
-            Assert.Equal(new[] { ("CD4", 4), ("EID", 0) }, chart.EqaSiteCounts.Select(c => (c.TestType, c.SitesCount)));
+            Assert.Equal(new[] { ("CD4", 4), ("Viral Load", 0), ("EID", 0) }, chart.EqaSiteCounts.Select(c => (c.TestType, c.SitesCount)));
             Assert.Equal(12, chart.MaximumY);
         }
 

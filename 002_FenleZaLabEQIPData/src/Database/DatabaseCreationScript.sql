@@ -331,3 +331,8 @@ INSERT INTO LinkLayerArrow (GeometryPath, IsCapInMiddle, IsDirectionReverted) VA
 INSERT INTO LinkLayerArrow (GeometryPath, IsCapInMiddle, IsDirectionReverted) VALUES ('M -5,10 L 0,0 L 5,10', 0, 0);
 INSERT INTO LinkLayerArrow (GeometryPath, IsCapInMiddle, IsDirectionReverted) VALUES ('M 0,0 L 5,10 L -5,10 Z', 1, 0);
 INSERT INTO LinkLayerArrow (GeometryPath, IsCapInMiddle, IsDirectionReverted) VALUES ('M -5,10 L 0,0 L 5,10', 1, 0);
+
+-- The test types that the program names (TestType.IsCD4, IsViralLoad, IsEID).
+INSERT INTO TestType (Name) VALUES ('CD4');
+INSERT INTO TestType (Name) VALUES ('Viral Load');
+INSERT INTO TestType (Name) VALUES ('EID');

@@ -147,6 +147,8 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel
             var memoryStream = new MemoryStream();
             using (var stream = File.Open(filePath, FileMode.Open))
                 stream.CopyTo(memoryStream);
+            // The decoder reads from the stream's position.
+            memoryStream.Position = 0;
 
             var bImg = new BitmapImage();
             bImg.BeginInit();

@@ -158,11 +158,13 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.ScreenViewModels
                 _selectedLayer = value;
                 RaisePropertyChanged(() => SelectedLayer);
 
-                // Optimization, shape and HIV patient distribution layers cannot be exported. A
-                // null selection leaves the flag true.
+                // Optimization, shape, HIV patient distribution, equipment utilization and EQA
+                // performance layers cannot be exported. A null selection leaves the flag true.
                 CanExecuteExportToShp = !(_selectedLayer is OptimizationNetworkMapLayerViewModel);
                 CanExecuteExportToShp &= !(_selectedLayer is ShapeLayerViewModel);
                 CanExecuteExportToShp &= !(_selectedLayer is HIVPatientsDistributionLayerViewModel);
+                CanExecuteExportToShp &= !(_selectedLayer is EquipmentUtilizationLayerViewModel);
+                CanExecuteExportToShp &= !(_selectedLayer is EQAPerformanceLayerViewModel);
                 RaisePropertyChanged(() => CanExecuteExportToShp);
             }
         }

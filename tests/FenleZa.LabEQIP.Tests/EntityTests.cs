@@ -181,6 +181,33 @@ namespace FenleZa.LabEQIP.Tests
         }
 
         [Fact]
+        public void DeletingAFilterThatASitesLayerUsesLeavesTheLayerUnfiltered()
+        {
+            var filter = Filter.New();
+            filter.Name = "Northern district";
+            filter.TableName = "Site";
+            var column = FilterColumn.New();
+            column.Column = "AdministrativeRegion";
+            column.ColumnFilter = "north";
+            filter.Columns.Add(column);
+            var siteLayer = SiteMapLayer.New();
+            siteLayer.Layer = MapLayer.New();
+            siteLayer.Marker = SiteLayerMarker.List().FirstItem;
+            siteLayer.Filter = filter;
+            siteLayer.AdditionalFilter = filter;
+            siteLayer.Save();
+
+            // As FiltersListViewModel.Delete does: the columns first, then the filter.
+            filter.Columns.DeleteAll();
+            filter.Delete();
+
+            Assert.Null(Filter.ReadFirst("Name = @Name", "@Name", "Northern district"));
+            var read = SiteMapLayer.ReadFirst("Id = @Id", "@Id", siteLayer.Id);
+            Assert.Null(read.Filter);
+            Assert.Null(read.AdditionalFilter);
+        }
+
+        [Fact]
         public void MapLayerChildSharesTheKeyOfItsLayer()
         {
             var siteLayer = SiteMapLayer.New();

@@ -374,6 +374,23 @@ namespace FenleZa.LabEQIP.Tests
         }
 
         [Fact]
+        public void CurrentNetworkTimeUnderMilesTakesTheSpeedInMilesPerHour()
+        {
+            var current = new CurrentNetworkTotalsViewModel();
+            current.Calculate(_cd4);
+            var underKilometers = (current.TotalTime, current.AverageTime);
+            var settings = SimpleIoc.Default.GetInstance<ISettingsManager>();
+            settings.Optimization_UnitsOfMeasure = UnitsOfMeasure.Miles;
+            // 40 km/h in mph; the distances stay in km.
+            settings.Optimization_DefaultTransportationSpeed = 24.855;
+
+            current.Calculate(_cd4);
+
+            Assert.Equal(("6h 40m ", "3h 20m "), underKilometers);
+            Assert.Equal(underKilometers, (current.TotalTime, current.AverageTime));
+        }
+
+        [Fact]
         public void TestSitesDistributionChartCountsTheSitesOfEachTestType()
         {
             var chart = new TestSitesDistributionChartViewModel();

@@ -269,9 +269,9 @@ CREATE TABLE SiteMapLayer (
     ShowSiteNames INTEGER,
     TestTypeId INTEGER REFERENCES TestType(Id),
     FacilityTypeId INTEGER REFERENCES FacilityType(Id),
-    FilterId INTEGER REFERENCES Filter(Id),
+    FilterId INTEGER REFERENCES Filter(Id) ON DELETE SET NULL,
     AdditionalFilterTable TEXT,
-    AdditionalFilterId INTEGER REFERENCES Filter(Id)
+    AdditionalFilterId INTEGER REFERENCES Filter(Id) ON DELETE SET NULL
 );
 
 CREATE TABLE CurrentNetworkMapLayer (
@@ -280,7 +280,7 @@ CREATE TABLE CurrentNetworkMapLayer (
     SiteLayerId INTEGER REFERENCES NetworkSiteMapLayer(Id),
     TestSiteLayerId INTEGER REFERENCES NetworkSiteMapLayer(Id),
     UnassignedSiteLayerId INTEGER REFERENCES NetworkSiteMapLayer(Id),
-    FilterId INTEGER REFERENCES Filter(Id),
+    FilterId INTEGER REFERENCES Filter(Id) ON DELETE SET NULL,
     TestTypeId INTEGER REFERENCES TestType(Id)
 );
 
@@ -290,7 +290,7 @@ CREATE TABLE OptimizationNetworkMapLayer (
     SiteLayerId INTEGER REFERENCES NetworkSiteMapLayer(Id),
     TestSiteLayerId INTEGER REFERENCES NetworkSiteMapLayer(Id),
     UnassignedSiteLayerId INTEGER REFERENCES NetworkSiteMapLayer(Id),
-    FilterId INTEGER REFERENCES Filter(Id),
+    FilterId INTEGER REFERENCES Filter(Id) ON DELETE SET NULL,
     OptimizationRunId INTEGER REFERENCES OptimizationRun(Id),
     TestType TEXT
 );

@@ -175,7 +175,7 @@ namespace FenleZa.LabEQIP.Desktop.Services
             return false;
         }
 
-        private double ConvertSpeedToKmPerHour(ISettingsManager settingsManager)
+        internal static double ConvertSpeedToKmPerHour(ISettingsManager settingsManager)
         {
             var speed = settingsManager.Optimization_DefaultTransportationSpeed;
             // Miles mean miles per hour; 50 mph becomes 80.4672 km/h.

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Ioc;
-using FenleZa.LabEQIP.Common;
 using FenleZa.LabEQIP.Data.Entities;
 using FenleZa.LabEQIP.Data.Entities.Interfaces;
 using FenleZa.LabEQIP.Data.Entities.Settings;
@@ -68,10 +67,8 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.OutputReport {
       Coverage = 0;
 
       double circuity = _settingsManager.Optimization_CircuityFactor;
-      double speed = _settingsManager.Optimization_DefaultTransportationSpeed;
-      // Under Miles the speed is in mph, while the distances are in km.
-      if (_settingsManager.Optimization_UnitsOfMeasure == UnitsOfMeasure.Miles)
-        speed *= UniversalConsts.KmInMile;
+      // Under Miles the setting is in mph, while the distances are in km.
+      double speed = OptimizationService.ConvertSpeedToKmPerHour(_settingsManager);
 
       IList<ReferralLinkage> linkages = _masterDataCache.GetFor<ReferralLinkage>()
                                             .Where(l => testType == null || l.TestType.Equals(testType))

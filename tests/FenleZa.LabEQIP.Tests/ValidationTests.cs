@@ -47,6 +47,23 @@ namespace FenleZa.LabEQIP.Tests
         }
 
         [Fact]
+        public void CopiesOfOneSiteInTwoOptimizationRunsAreValid()
+        {
+            OptimizationSite copy = null;
+            foreach (var name in new[] { "Run V1", "Run V2" })
+            {
+                copy = OptimizationSite.New();
+                copy.Name = "Site V4";
+                copy.Code = "V4";
+                copy.OptimizationRun = OptimizationRun.New();
+                copy.OptimizationRun.Name = name;
+                copy.Save();
+            }
+
+            Assert.True(copy.IsValid);
+        }
+
+        [Fact]
         public void EquipmentMustBeUniqueByNameAndTestType()
         {
             var testType = TestType.New();

@@ -5,16 +5,15 @@ using FenleZa.LabEQIP.Data.Validation.CustomValidators;
 
 namespace FenleZa.LabEQIP.Data.Validation {
     /// <summary>
-    /// Checks an optimization site before it is saved. Name is required, Code must be unique, and
-    /// both coordinates must fall inside valid degree ranges.
+    /// Checks an optimization site before it is saved. Name is required and both coordinates must
+    /// fall inside valid degree ranges; Code is not unique, since each run and test type stores its
+    /// own copy of a site.
     /// </summary>
     public class OptimizationSiteValidator : AbstractValidator<OptimizationSite> {
         public OptimizationSiteValidator() {
             RuleFor(e => e.Name).NotEmpty().WithMessage(string.Format(StringResources.Validation_Required, "Name"));
-            RuleFor(e => e.Code).SetValidator(new UniquePropertyValidator<Site>()).WithMessage(string.Format(StringResources.Validation_Unique, "Code"));
             RuleFor(e => e.Latitude).InclusiveBetween(-90.0, 90.0).WithMessage(string.Format(StringResources.Validation_Range, "Latitude", -90, 90));
-            // NotEmpty rejects the default value, so a longitude of exactly 0 fails here even
-            // though it lies inside the range below.
+            // Longitude is nullable, so NotEmpty rejects only a missing one; 0 passes.
             RuleFor(e => e.Longitude).NotEmpty().WithMessage(string.Format(StringResources.Validation_Required, "Longitude"));
             RuleFor(e => e.Longitude).InclusiveBetween(-180.0, 180.0).WithMessage(string.Format(StringResources.Validation_Range, "Longitude", -180, 180));
         }

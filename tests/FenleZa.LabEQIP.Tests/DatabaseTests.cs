@@ -3,6 +3,7 @@ namespace FenleZa.LabEQIP.Tests
     using System;
     using System.Collections.Generic;
     using System.Data.SQLite;
+    using System.Globalization;
     using System.IO;
     using System.Linq;
     using System.Text;
@@ -72,6 +73,24 @@ namespace FenleZa.LabEQIP.Tests
             Assert.Throws<ArgumentException>(() => new SettingsManager().Optimization_CircuityFactor = 0.5);
 
             Assert.Equal(1.2, new SettingsManager().Optimization_CircuityFactor);
+        }
+
+        [Fact]
+        public void SettingsManagerJudgesFractionsAlikeUnderACommaDecimalCulture()
+        {
+            Start();
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                new SettingsManager().Optimization_HivPrevalencePercent = 12.5;
+                Assert.Throws<ArgumentException>(() => new SettingsManager().Optimization_CircuityFactor = 0.5);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+            Assert.Equal(12.5, new SettingsManager().Optimization_HivPrevalencePercent);
         }
 
         public void Dispose()

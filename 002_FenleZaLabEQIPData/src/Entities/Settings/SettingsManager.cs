@@ -133,14 +133,14 @@ namespace FenleZa.LabEQIP.Data.Entities.Settings
                 case SettingKey.Optimization_CircuityFactor:
                     // Below 1 would make adjusted distances shorter than straight-line distances,
                     // e.g. 1.2 turns 10 km into 12 km.
-                    return (Convert.ToDouble(value) >= 1d)
+                    return (Convert.ToDouble(value, CultureInfo.InvariantCulture) >= 1d)
                         ? new ValidationResult(true)
                         : new ValidationResult(false,
                             String.Format(StringResources.Validation_GraterEqualOne, "Distance Adjustment"));
 
                 case SettingKey.Optimization_DefaultTransportationSpeed:
                     // Strictly positive, since zero speed gives no travel time.
-                    return (Convert.ToDouble(value) > 0d)
+                    return (Convert.ToDouble(value, CultureInfo.InvariantCulture) > 0d)
                         ? new ValidationResult(true)
                         : new ValidationResult(false, String.Format(StringResources.Validation_GraterEqualZero, "Transportation Speed"));
 
@@ -165,7 +165,7 @@ namespace FenleZa.LabEQIP.Data.Entities.Settings
                         : new ValidationResult(false, StringResources.SettingsManager_KmOrMile);
 
                 case SettingKey.Optimization_HivPrevalencePercent:
-                    return (Convert.ToDouble(value) >= 0d && Convert.ToDouble(value) <= 100d)
+                    return (Convert.ToDouble(value, CultureInfo.InvariantCulture) >= 0d && Convert.ToDouble(value, CultureInfo.InvariantCulture) <= 100d)
                         ? new ValidationResult(true)
                         : new ValidationResult(false, String.Format(StringResources.Validation_Range, "Hiv Prevalence %", 0, 100));
 
@@ -174,7 +174,7 @@ namespace FenleZa.LabEQIP.Data.Entities.Settings
                 case SettingKey.Optimization_ViralLoadPatientsOnTreatmentTestCount:
                 case SettingKey.Optimization_ViralLoadPatientsOnPreTreatmentTestCount:
                 case SettingKey.Optimization_EIDPregnantWomenTestCount:
-                    return (Convert.ToDouble(value) >= 0d)
+                    return (Convert.ToDouble(value, CultureInfo.InvariantCulture) >= 0d)
                         ? new ValidationResult(true)
                         : new ValidationResult(false, String.Format(StringResources.Validation_GraterEqualZero, "Number of Tests per Patient / Year"));
 

@@ -283,6 +283,7 @@ namespace FenleZa.LabEQIP.Tests
             var row = CSDatabase.RunQuery<PatientsRow>("SELECT Name, Latitude, PregnantWomen as Patients FROM Site WHERE PregnantWomen > 0").Single();
             Assert.Equal(("Site F1", 0d, 7d), (row.Name, row.Latitude, row.Patients));
             Assert.Contains("F1", CSDatabase.GetScalarList<string>("SELECT Code FROM Site WHERE Id = @Id", "@Id", site.Id));
+            Assert.Contains("F1", CSDatabase.GetScalarList<string>("\n SELECT\nCode FROM Site WHERE Id = @Id", "@Id", site.Id));
         }
     }
 }

@@ -164,16 +164,8 @@ namespace Vici.CoolStorage
             if (CurrentTransaction != null)
                 command.Transaction = ((CSSqliteTransaction)CurrentTransaction).Transaction;
 
-            // Text starting with DELETE, SELECT, UPDATE, INSERT or CREATE followed by a space runs
-            // as text. Anything else, including text with leading whitespace, is marked
-            // StoredProcedure.
-            if ((sqlQuery.ToUpper().StartsWith("DELETE ") ||
-                  sqlQuery.ToUpper().StartsWith("SELECT ") ||
-                  sqlQuery.ToUpper().StartsWith("UPDATE ") ||
-                  sqlQuery.ToUpper().StartsWith("INSERT ")) || sqlQuery.ToUpper().StartsWith("CREATE "))
-                command.CommandType = CommandType.Text;
-            else
-                command.CommandType = System.Data.CommandType.StoredProcedure;
+            // SQLite has no stored procedures, so every statement runs as text.
+            command.CommandType = CommandType.Text;
 
             // parameter format is @name, so they left as is
             command.CommandText = Regex.Replace(
@@ -276,8 +268,9 @@ namespace Vici.CoolStorage
 
             // startRow is 1-based. For example, startRow 11 with maxRows 10 gives "limit 10 offset
             // 10", which is rows 11 to 20.
-            if(maxRows>0)
-                sql += " limit " +maxRows;
+            // SQLite takes an offset only after a limit; -1 means no limit.
+            if(maxRows>0 || startRow>1)
+                sql += " limit " +(maxRows>0 ? maxRows : -1);
             if(startRow>1)
                 sql += " offset " +(startRow-1);
 
@@ -326,7 +319,8 @@ namespace Vici.CoolStorage
             // provider's current one.
             using (ICSDbConnection tempConn = CreateConnection())
             {
-                    ICSDbCommand schemaCmd = tempConn.CreateCommand();
+                using (ICSDbCommand schemaCmd = tempConn.CreateCommand())
+                {
                     schemaCmd.CommandText = "select * from " + QuoteTable(tableName);
                     // SchemaOnly with KeyInfo returns column metadata, including IsKey, without
                     // fetching rows.
@@ -368,6 +362,7 @@ namespace Vici.CoolStorage
 					
                         return result.ToArray();
                     }
+                }
             }
         }
         #endregion

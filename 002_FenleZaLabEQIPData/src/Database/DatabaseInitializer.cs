@@ -83,8 +83,9 @@ namespace FenleZa.LabEQIP.Data.Database
                 Logger.Fatal("DatabaseCreationScript.sql is missed in project.");
                 return false;
             }
-            var reader = new StreamReader(creationScriptResource.Content);
-            var script = reader.ReadToEnd();
+            string script;
+            using (var reader = new StreamReader(creationScriptResource.Content))
+                script = reader.ReadToEnd();
 
             try
             {

@@ -38,13 +38,16 @@ namespace FenleZa.LabEQIP.Data.Database
                 // Offsets 9, 13 and 15 skip the 9 letters of "Migration". A digit group that is
                 // not a valid date, such as month 13, throws during enumeration.
                 var fileName = _regex.Match(resource.Name).Value;
+                string sql;
+                using (var reader = new StreamReader(resource.Content))
+                    sql = reader.ReadToEnd();
                 //example: Migration20130823.sql     2013 08 23 --20130823   
                 var migration= new Migration()
                 {
                     Created =
                         new DateTime(Int32.Parse(fileName.Substring(9, 4)), Int32.Parse(fileName.Substring(13, 2)),
                             Int32.Parse(fileName.Substring(15, 2))),
-                    Sql = new StreamReader(resource.Content).ReadToEnd()
+                    Sql = sql
                 };
                 // Migrations are yielded lazily, and each script is read only when it is reached.
                 yield return migration;

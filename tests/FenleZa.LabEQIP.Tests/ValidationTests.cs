@@ -47,18 +47,12 @@ namespace FenleZa.LabEQIP.Tests
         }
 
         [Fact]
-        public void CopiesOfOneSiteInTwoOptimizationRunsAreValid()
+        public void OptimizationSiteCodeIsJudgedAmongOptimizationSitesNotSites()
         {
-            OptimizationSite copy = null;
-            foreach (var name in new[] { "Run V1", "Run V2" })
-            {
-                copy = OptimizationSite.New();
-                copy.Name = "Site V4";
-                copy.Code = "V4";
-                copy.OptimizationRun = OptimizationRun.New();
-                copy.OptimizationRun.Name = name;
-                copy.Save();
-            }
+            NewSite("V4").Save();
+            var copy = OptimizationSite.New();
+            copy.Name = "Site V4";
+            copy.Code = "V4";
 
             Assert.True(copy.IsValid);
         }

@@ -291,7 +291,7 @@ namespace FenleZa.LabEQIP.Desktop.View.Controls.MapSync
                         // none of the markers is touched.
                         return;
                 }
-                if (index > 0)
+                if (index >= 0)
                     _markers[index] = siteMarker.Marker;
             }
         }
@@ -473,7 +473,7 @@ namespace FenleZa.LabEQIP.Desktop.View.Controls.MapSync
                         break;
                 }
 
-                if (index > 0)
+                if (index >= 0)
                     _markers[index] = linkMarker.Marker;
             }
             // Unlike the site and shape updaters, this always redraws, even for property names it
@@ -591,7 +591,7 @@ namespace FenleZa.LabEQIP.Desktop.View.Controls.MapSync
                         return;
                 }
 
-                if (oldIndex > 0)
+                if (oldIndex >= 0)
                     _markers[oldIndex] = shapeMarker.Marker;
             }
         }

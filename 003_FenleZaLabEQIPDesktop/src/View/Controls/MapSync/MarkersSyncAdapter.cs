@@ -78,6 +78,13 @@ namespace FenleZa.LabEQIP.Desktop.View.Controls.MapSync
         /// </summary>
         private void MapLayersView_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
+            // A Reset names no items, so every layer's markers go and the layers left in the view
+            // are added again.
+            if (e.Action == NotifyCollectionChangedAction.Reset)
+            {
+                _gMapMarkerCollection.Clear();
+                _gMapMarkerCollection.AddRange(_mapLayersView.OfType<IMapLayer>());
+            }
             // Items that are not IMapLayer are skipped silently.
             var newMapLayers = e.NewItems != null ? e.NewItems.OfType<IMapLayer>() : null;
             var oldMapLayers = e.OldItems != null ? e.OldItems.OfType<IMapLayer>() : null;

@@ -101,32 +101,25 @@ namespace FenleZa.LabEQIP.Desktop.View.Controls.MapSync.MapMarker
 
         private static void SetToolTip(MapUIElement mapUiElement)
         {
-            // Each metadata entry becomes a two-column row: the key in gray, the value in bold
-            // black.
-            var columnDefinitionFactory = new FrameworkElementFactory(typeof(ColumnDefinition));
-            columnDefinitionFactory.SetValue(ColumnDefinition.WidthProperty, new GridLength(0, GridUnitType.Auto));
+            // Each metadata entry becomes a row: the key in gray, then the value in bold black. A
+            // template factory cannot hold column definitions, so the row is a horizontal panel.
             var keyBindingFactory = new FrameworkElementFactory(typeof(TextBlock));
             keyBindingFactory.SetValue(TextBlock.TextProperty, new System.Windows.Data.Binding("Key"));
             keyBindingFactory.SetValue(TextBlock.ForegroundProperty, Brushes.Gray);
             keyBindingFactory.SetValue(FrameworkElement.MarginProperty, new Thickness(2));
-            keyBindingFactory.SetValue(Grid.ColumnProperty, 0);
-            var columnDefinition1Factory = new FrameworkElementFactory(typeof(ColumnDefinition));
-            columnDefinition1Factory.SetValue(ColumnDefinition.WidthProperty, new GridLength(0, GridUnitType.Auto));
             var valueBindingFactory = new FrameworkElementFactory(typeof(TextBlock));
             valueBindingFactory.SetValue(TextBlock.TextProperty, new System.Windows.Data.Binding("Value"));
             valueBindingFactory.SetValue(TextBlock.ForegroundProperty, Brushes.Black);
             valueBindingFactory.SetValue(TextBlock.FontWeightProperty, FontWeights.Bold);
             valueBindingFactory.SetValue(FrameworkElement.MarginProperty, new Thickness(2));
-            valueBindingFactory.SetValue(Grid.ColumnProperty, 1);
-            var gridFactory = new FrameworkElementFactory(typeof(System.Windows.Controls.Grid));
-            gridFactory.AppendChild(columnDefinitionFactory);
-            gridFactory.AppendChild(columnDefinition1Factory);
-            gridFactory.AppendChild(keyBindingFactory);
-            gridFactory.AppendChild(valueBindingFactory);
+            var rowFactory = new FrameworkElementFactory(typeof(StackPanel));
+            rowFactory.SetValue(StackPanel.OrientationProperty, Orientation.Horizontal);
+            rowFactory.AppendChild(keyBindingFactory);
+            rowFactory.AppendChild(valueBindingFactory);
             var metadataItemsControl = new ItemsControl
             {
                 ItemsSource = mapUiElement.Metadata,
-                ItemTemplate = new DataTemplate { VisualTree = gridFactory }
+                ItemTemplate = new DataTemplate { VisualTree = rowFactory }
             };
             ToolTipService.SetToolTip(mapUiElement, metadataItemsControl);
             // The tooltip is shown only when there are entries; a null Metadata throws here.

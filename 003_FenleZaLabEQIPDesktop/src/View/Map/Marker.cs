@@ -195,7 +195,7 @@ namespace FenleZa.LabEQIP.Desktop.View.Map
 
 			if (_isTitleVisible)
 			{
-				var text = new FormattedText(_title, System.Globalization.CultureInfo.CurrentCulture, FlowDirection.LeftToRight, _titleFont, TitleFontSize, Brushes.Black);
+				var text = new FormattedText(_title ?? string.Empty, System.Globalization.CultureInfo.CurrentCulture, FlowDirection.LeftToRight, _titleFont, TitleFontSize, Brushes.Black);
 				// Centres the title over the marker and places it 17 units above the top edge.
 				var point = new Point((_size - text.Width) / 2.0, -17);
 				drawingContext.DrawText(text, point);

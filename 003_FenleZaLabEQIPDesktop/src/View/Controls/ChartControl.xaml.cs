@@ -47,7 +47,7 @@ namespace FenleZa.LabEQIP.Desktop.View.Controls
 				return;
 			// Fixes issue of all data series temporarily disappearing when resetting the model
 			ZoomEnable( true );
-			_plotView.ZoomAllAxes( 0 );
+			_plotView.ActualModel.ResetAllAxes();
 			ZoomEnable( false );
 		}
 

@@ -31,7 +31,8 @@ namespace FenleZa.LabEQIP.Desktop.View.Controls.FilteringDataGrid
             if (dataGrid == null) return;
 
             // The sort is applied on Loaded, because the columns are not all present when the
-            // property is first set.
+            // property is first set. One handler at most, however often the property changes.
+            dataGrid.Loaded -= Grid_Loaded;
             dataGrid.Loaded += Grid_Loaded;
         }
 
@@ -99,6 +100,7 @@ namespace FenleZa.LabEQIP.Desktop.View.Controls.FilteringDataGrid
         {
             var dataGrid = obj as DataGrid;
             var newConfig = args.NewValue as EditScreenConfig;
+            if (newConfig == null) return;
 
             // Setting the sort column subscribes to the grid's Loaded event, so this must happen
             // before the grid loads.

@@ -51,9 +51,9 @@ namespace FenleZa.LabEQIP.Desktop.View.Controls.FilteringDataGrid
 
         private static string ConstructSortDescriptionsString(IEnumerable<SortDescription> sortDescriptions)
         {
-            // Entries are ordered by property name rather than by sort priority, e.g. sorts on
-            // Site then Date give "[Date] ASC, [Site] DESC".
-            var sortConditions = from sd in sortDescriptions.OrderBy(sd => sd.PropertyName)
+            // Entries keep their sort priority, e.g. sorts on Site then Date give
+            // "[Site] DESC, [Date] ASC".
+            var sortConditions = from sd in sortDescriptions
                                  select string.Format("[{0}] {1}", sd.PropertyName, (sd.Direction == ListSortDirection.Ascending) ? "ASC" : "DESC");
             return string.Join(", ", sortConditions);
         }

@@ -21,9 +21,8 @@ namespace FenleZa.LabEQIP.Desktop.View.Controls.FilteringDataGrid
         {
             base.OnAttached();
 
-            // Measured once at attach time; later changes arrive through the Count notification
-            // below.
-            RowsCount = AssociatedObject.Items.Count;
+            // Measured at attach time as the Count notification below measures later changes.
+            Items_PropertyChanged(AssociatedObject.Items, new PropertyChangedEventArgs("Count"));
             INotifyPropertyChanged items = AssociatedObject.Items;
             if (items != null) items.PropertyChanged += Items_PropertyChanged;
         }

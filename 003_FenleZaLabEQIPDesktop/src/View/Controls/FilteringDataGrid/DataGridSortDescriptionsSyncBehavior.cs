@@ -45,18 +45,19 @@ namespace FenleZa.LabEQIP.Desktop.View.Controls.FilteringDataGrid
 
             // Update indication for any added/removed SortDescriptions.
             
-            if (e.NewItems != null)
-            {
-                // Indicate order on the associated DataGridColumn.
-                foreach (SortDescription sort in e.NewItems)
-                    SetSortDirection(sort.PropertyName, sort.Direction);
-            }
-
+            // Removed ones first, so a Move or Replace on the same property keeps its new arrow.
             if (e.OldItems != null)
             {
                 // Set order on the associated DataGridColumn to null.
                 foreach (SortDescription sort in e.OldItems)
                     SetSortDirection(sort.PropertyName, null);
+            }
+
+            if (e.NewItems != null)
+            {
+                // Indicate order on the associated DataGridColumn.
+                foreach (SortDescription sort in e.NewItems)
+                    SetSortDirection(sort.PropertyName, sort.Direction);
             }
         }
 

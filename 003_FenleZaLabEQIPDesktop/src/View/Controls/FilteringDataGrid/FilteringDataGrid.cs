@@ -113,9 +113,8 @@ namespace FenleZa.LabEQIP.Desktop.View.Controls.FilteringDataGrid
             foreach (DataGridColumn item in _filtersItemsControl.Items)
             {
                 var c = _filtersItemsControl.ItemContainerGenerator.ContainerFromItem(item);
-                // Stops at the first column without a generated container, so the columns after it
-                // keep their old text.
-                if (c == null) return;
+                // A column without a generated container is skipped, as on load.
+                if (c == null) continue;
 
                 var filterTextBox = c.FindChild<TextBox>(string.Empty);
                 filterTextBox.TextChanged -= FilterTextBox_TextChanged;

@@ -58,12 +58,13 @@ namespace FenleZa.LabEQIP.Desktop.View.Controls.MapSync.MapMarker
                     }
                 }
                 // Emits whatever ring is left at the end of a part, including one that was never
-                // explicitly closed.
+                // explicitly closed, and marks that no ring is open.
                 if (CanShow(_localPath))
                 {
                     _data.Add(map.CreatePolygonPath(_localPath).Data);
                 }
                 _localPath.Clear();
+                current = EmptyPoint;
             }
             if (Shape == null)
             {

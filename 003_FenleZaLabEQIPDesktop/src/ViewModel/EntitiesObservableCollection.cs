@@ -65,7 +65,12 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel
 
         private void TEntity_AnyObjectSaved(TEntity entity, EventArgs args)
         {
-            if (_filter != null && !_filter(entity)) return;
+            // An entity saved so that it no longer passes the filter leaves the list.
+            if (_filter != null && !_filter(entity))
+            {
+                RemoveListed(entity);
+                return;
+            }
 
             // Matches by Id, not reference. A separately loaded copy that is saved replaces the
             // listed one at the same position.
@@ -84,19 +89,28 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel
             {
                 //AnyObjectSaved event have effect only on save on existing entity with new reference
                 var index = Items.IndexOf(oldItem);
-                // The swap keeps the position and raises no collection or property event.
+                // The swap keeps the position and raises Remove, then Add, so that bound views and
+                // converted collections take the saved object.
                 Items.Remove(oldItem);
+                OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, oldItem));
                 Items.Insert(index, entity);
+                OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, entity));
+                OnPropertyChanged(new PropertyChangedEventArgs("Item[]"));
             }
+        }
+
+        private void TEntity_AnyObjectDeleted(TEntity entity, EventArgs args)
+        {
+            if (_filter != null && !_filter(entity)) return;
+
+            RemoveListed(entity);
         }
 
         /// <summary>
         /// A removal event is raised only when an entity with the same Id is listed.
         /// </summary>
-        private void TEntity_AnyObjectDeleted(TEntity entity, EventArgs args)
+        private void RemoveListed(TEntity entity)
         {
-            if (_filter != null && !_filter(entity)) return;
-
             if (Items.Any(e => e.Id == entity.Id))
             {
                 Items.Remove(entity);

@@ -2,6 +2,7 @@ namespace FenleZa.LabEQIP.Tests
 {
     using FenleZa.LabEQIP.Data.Entities;
     using FenleZa.LabEQIP.Desktop.ViewModel;
+    using FenleZa.LabEQIP.Desktop.ViewModel.EntityViewModels;
     using Xunit;
 
     /// <summary>
@@ -42,5 +43,18 @@ namespace FenleZa.LabEQIP.Tests
             Assert.Empty(names);
         }
 
+        [Fact]
+        public void CancellingARowEditRestoresTheValuesItBeganWith()
+        {
+            var row = new TestTypeViewModel(SaveTestType("Before"));
+
+            row.BeginEdit();
+            row.Name = "During";
+            row.BeginEdit();
+            row.Name = "Later";
+            row.CancelEdit();
+
+            Assert.Equal("Before", row.Model.Name);
+        }
     }
 }

@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
+using System.Reflection;
 using GalaSoft.MvvmLight;
 using FenleZa.LabEQIP.Data.Entities;
 using System.Linq.Expressions;
@@ -13,6 +16,7 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.EntityViewModels {
     public abstract class EntityViewModelBase<TEntity> : ViewModelBase, IEditableObject, IDataErrorInfo where TEntity : EntityBase<TEntity> {
         private readonly TEntity _model;
         private bool _hasChanges;
+        private Dictionary<PropertyInfo, object> _valuesBeforeEdit;
 
         public event EventHandler Updated;
 
@@ -24,7 +28,11 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.EntityViewModels {
         #region Implementation of IEditableObject
 
         public void BeginEdit() {
-            // Marks changes as soon as an edit starts, even if no value changes.
+            // Marks changes as soon as an edit starts, even if no value changes. The first BeginEdit
+            // of an edit keeps the values of the public settable properties for CancelEdit.
+            if (!HasChanges)
+                _valuesBeforeEdit = GetType().GetProperties().Where(p => p.GetSetMethod() != null && p.CanRead && p.GetIndexParameters().Length == 0)
+                    .ToDictionary(p => p, p => p.GetValue(this, null));
             HasChanges = true;
         }
 
@@ -38,7 +46,9 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.EntityViewModels {
         }
 
         public void CancelEdit() {
-            // The flag is only cleared. Values already written to the model are not rolled back.
+            // The values kept by BeginEdit are set back through the properties, model and all.
+            if (HasChanges)
+                foreach (var value in _valuesBeforeEdit) value.Key.SetValue(this, value.Value, null);
             HasChanges = false;
         }
 

@@ -199,7 +199,7 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel
         /// <summary>
         /// Adds " (2)", " (3)" and so on until no row matches. For example, if "Alpha" and "Alpha
         /// (2)" exist, the result is "Alpha (3)". Each attempt is one database lookup, and the
-        /// lookup matches on the Name column.
+        /// lookup matches on the Code column, since only a new site's code is made unique.
         /// </summary>
         private string GetUniqueName(string original)
         {
@@ -208,7 +208,7 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel
 
             while (true)
             {
-                var items = CSObject<TEntity>.ReadFirst("Name = @Name", "@Name", original + addition);
+                var items = CSObject<TEntity>.ReadFirst("Code = @Code", "@Code", original + addition);
                 if (items == null) return original + addition;
                 counter++;
                 addition = string.Format(" ({0})", counter);
@@ -260,8 +260,8 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel
         }
 
         /// <summary>
-        /// Deletes only the rows that match the predicate. Run results are deleted here, but other
-        /// run children and map layer links are not.
+        /// Deletes only the rows that match the predicate, each as DeleteModel does, with a run's
+        /// children and map layer links; one failure keeps every row.
         /// </summary>
         private void DeleteAllModels()
         {
@@ -273,9 +273,7 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel
                     // deleted while iterating.
                     foreach (var model in CSObject<TEntity, int>.List().ToList().Where(m => _wherePredicate == null || _wherePredicate(m)))
                     {
-                        var runResult = model as OptimizationRun;
-                        if (runResult != null) runResult.Results.DeleteAll();
-                        model.Delete();
+                        if (!DeleteModel(model)) return;
                     }
                     context.Commit();
                 }
@@ -394,7 +392,7 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel
 
         /// <summary>
         /// Removal runs inside an outer transaction and commits only if every item was deleted.
-        /// List items that were already removed are not restored.
+        /// Otherwise the list is loaded again, so the items already removed come back with their rows.
         /// </summary>
         public bool Remove(IEnumerable<TEntityViewModel> items)
         {
@@ -415,6 +413,7 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel
                     throw new Exception(string.Format(StringResources.DB_DeletingErrorMessage, ex.Message), ex);
                 }
             }
+            if (!res) Reload();
             return res;
         }
 
@@ -467,9 +466,9 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel
         object IList.this[int index]
         {
             get { return _items[index]; }
-            // Setting by index inserts the value and shifts the others down; it never replaces the
-            // existing item.
-            set { Insert(index, value); }
+            // Setting by index replaces the item there: its row is deleted and the value saved in
+            // its place. If the row cannot be deleted, nothing changes.
+            set { if (Remove(_items[index])) Insert(index, value); }
         }
 
         public TEntityViewModel this[int index]
@@ -478,7 +477,7 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel
             {
                 return _items[index];
             }
-            set { Insert(index, value); }
+            set { if (Remove(_items[index])) Insert(index, value); }
         }
     }
 }

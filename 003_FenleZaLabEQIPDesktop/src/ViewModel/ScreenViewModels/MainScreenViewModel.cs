@@ -491,14 +491,14 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.ScreenViewModels
 
         private void DatabaseTemplateExcelCommandHandler()
         {
-            // Builds a unique temp path by taking the name of a fresh temp file and swapping its
-            // ".tmp" for ".xlsx", e.g. "tmpA1B2.tmp" becomes "master_data_tmpA1B2.xlsx" in the
-            // temp folder. GetTempFileName also creates an empty .tmp file that is left behind.
+            // Builds a unique temp path by taking a random file name, which creates no file, and
+            // swapping its ".tmp" for ".xlsx", e.g. "a1b2c3d4.tmp" becomes
+            // "master_data_a1b2c3d4.xlsx" in the temp folder.
             // Replace acts on the whole path, so any ".tmp" inside the temp folder path would be
             // changed too.
             _exportFilePath = Path.Combine(
                 Path.GetTempPath(),
-                String.Format("master_data_{0}", Path.GetFileName(Path.GetTempFileName()))).Replace(".tmp", ".xlsx");
+                String.Format("master_data_{0}", Path.ChangeExtension(Path.GetRandomFileName(), ".tmp"))).Replace(".tmp", ".xlsx");
 
             _dbHelper.ExcelTemplate(_exportFilePath);
             _dbHelper.ExcelOpen(_exportFilePath);

@@ -31,6 +31,7 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.ScreenViewModels.EditScreen
         private readonly IClipboardManager _clipboardManager;
         private FileDialog _dlg;
         private bool _isInEditMode;
+        private CSObjectEventHandler<OptimizationRun> _runDeleted;
 
         public EditScreenConfig Config { get; private set; }
         public string ExportFilePath { get; set; }
@@ -113,9 +114,9 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.ScreenViewModels.EditScreen
 
             // Result and summary rows depend on optimization runs. When any run is deleted
             // elsewhere, this grid reloads so it does not keep showing rows that belong to the
-            // removed run.
+            // removed run, until Dispose unsubscribes it.
             if (typeof(TEntity) == typeof(OptimizationResult) || typeof(TEntity) == typeof(OptimizationSummary))
-                CSObject<OptimizationRun>.AnyObjectDeleted += delegate
+                CSObject<OptimizationRun>.AnyObjectDeleted += _runDeleted = delegate
                 {
                     EntityViewModels.Reload();
                 };
@@ -365,14 +366,14 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.ScreenViewModels.EditScreen
 
         private void Export(IFileExport fileExport)
         {
-            // The temp file name is used only to get a unique suffix per export, so that repeated
-            // exports of the same table do not overwrite each other.
+            // A random file name, which creates no file, gives a unique suffix per export, so that
+            // repeated exports of the same table do not overwrite each other.
             var file = string.Format("{0}_{1}",
-                Config.TableName, Path.GetFileName(Path.GetTempFileName())
+                Config.TableName, Path.ChangeExtension(Path.GetRandomFileName(), ".tmp")
             );
 
-            // A worked example: with TableName "Orders" and a temp name like "tmp1A2B.tmp", the
-            // path becomes "<temp folder>\Orders_tmp1A2B" followed by the export extension in
+            // A worked example: with TableName "Orders" and a random name like "a1b2c3d4.tmp", the
+            // path becomes "<temp folder>\Orders_a1b2c3d4" followed by the export extension in
             // place of ".tmp". This path is kept so that a later import can offer to reopen the
             // last exported file.
             ExportFilePath = Path.Combine(Path.GetTempPath(), file).Replace(".tmp", fileExport.FileExtension);
@@ -468,6 +469,7 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.ScreenViewModels.EditScreen
             // The filters are cleared when the screen is disposed, so filter state is not carried
             // beyond this screen.
             FiltersListViewModel.ClearFilterCommand.Execute(null);
+            CSObject<OptimizationRun>.AnyObjectDeleted -= _runDeleted;
         }
     }
 }

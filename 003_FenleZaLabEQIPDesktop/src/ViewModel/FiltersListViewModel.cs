@@ -203,11 +203,12 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel
             catch (System.Exception ex)
             {
                 Logger.Error(ex, StringResources.Filter_UpdateException);
+                MessageBox.Show(UIHelper.GetActiveWindow(), StringResources.Filter_UpdateException, StringResources.Filter_SaveConfirm);
             }
         }
 
         /// <summary>
-        /// The filter is added to the list even if saving it failed. The failure is only logged.
+        /// The filter is added to the list even if saving it failed. The failure is logged and shown.
         /// </summary>
         internal void Add(FilterViewModel filter)
         {
@@ -218,6 +219,7 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel
             catch (System.Exception ex)
             {
                 Logger.Error(ex, StringResources.Filter_AddException);
+                MessageBox.Show(UIHelper.GetActiveWindow(), StringResources.Filter_AddException, StringResources.Filter_SaveConfirm);
             }
             Filters.Add(filter);
         }
@@ -225,7 +227,7 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel
         /// <summary>
         /// Columns are deleted before the filter that owns them. The selection moves to the
         /// unfiltered entry before removal, so the setter restores the deleted filter's columns
-        /// instead of the list losing its selected item.
+        /// instead of the list losing its selected item. A filter that fails to delete stays listed.
         /// </summary>
         internal void Delete(FilterViewModel filter)
         {
@@ -237,6 +239,8 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel
             catch (System.Exception ex)
             {
                 Logger.Error(ex, StringResources.Filter_DeleteException);
+                MessageBox.Show(UIHelper.GetActiveWindow(), StringResources.Filter_DeleteException, StringResources.Filter_DeleteConfirm);
+                return;
             }
             var filterSaved = SelectedFilter;
             SelectedFilter = _unfilteredFilter;

@@ -15,9 +15,7 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.EntityViewModels {
 
         public FacilityLevel FacilityLevel {
             get { return Model.FacilityLevel; }
-            // Only FacilityLevel raises change notification, and with it HasErrors. The staff
-            // counts write through to the model with no notification, so the view and HasErrors do
-            // not refresh when they change.
+            // Each property raises change notification, and with it HasErrors.
             set {
                 Model.FacilityLevel = value;
                 RaisePropertyChanged(() => FacilityLevel);
@@ -25,51 +23,51 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.EntityViewModels {
         }
 
         /// <summary>
-        /// Each staff count below is a plain pass-through to the entity field of the same name.
+        /// Each staff count below writes through to the entity field of the same name.
         /// </summary>
         public int PhlebotomistHealthCareAuxiliary {
             get { return Model.PhlebotomistHealthCareAuxiliary; }
-            set { Model.PhlebotomistHealthCareAuxiliary = value; }
+            set { Model.PhlebotomistHealthCareAuxiliary = value; RaisePropertyChanged(() => PhlebotomistHealthCareAuxiliary); }
         }
 
         public int LabAssistant {
             get { return Model.LabAssistant; }
-            set { Model.LabAssistant = value; }
+            set { Model.LabAssistant = value; RaisePropertyChanged(() => LabAssistant); }
         }
 
         public int LabTechnician {
             get { return Model.LabTechnician; }
-            set { Model.LabTechnician = value; }
+            set { Model.LabTechnician = value; RaisePropertyChanged(() => LabTechnician); }
         }
 
         public int LabScientist {
             get { return Model.LabScientist; }
-            set { Model.LabScientist = value; }
+            set { Model.LabScientist = value; RaisePropertyChanged(() => LabScientist); }
         }
 
         public int LabQA {
             get { return Model.LabQA; }
-            set { Model.LabQA = value; }
+            set { Model.LabQA = value; RaisePropertyChanged(() => LabQA); }
         }
 
         public int LabSafety {
             get { return Model.LabSafety; }
-            set { Model.LabSafety = value; }
+            set { Model.LabSafety = value; RaisePropertyChanged(() => LabSafety); }
         }
 
         public int LabLogisticsManager {
             get { return Model.LabLogisticsManager; }
-            set { Model.LabLogisticsManager = value; }
+            set { Model.LabLogisticsManager = value; RaisePropertyChanged(() => LabLogisticsManager); }
         }
 
         public int Pathologist {
             get { return Model.Pathologist; }
-            set { Model.Pathologist = value; }
+            set { Model.Pathologist = value; RaisePropertyChanged(() => Pathologist); }
         }
 
         public int Consultant {
             get { return Model.Consultant; }
-            set { Model.Consultant = value; }
+            set { Model.Consultant = value; RaisePropertyChanged(() => Consultant); }
         }
     }
 }

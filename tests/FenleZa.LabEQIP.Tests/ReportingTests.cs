@@ -363,14 +363,20 @@ namespace FenleZa.LabEQIP.Tests
                     "Unassigned Sites|4|4||+0.00 %"
                 },
                 Compare(current, optimized));
-            // A test type without links: no averages, and a change from zero counts as 100 %.
+            // A test type without links or test sites: no averages nor range, and a change from
+            // zero counts as 100 %.
             current.Calculate(NewTestType("Viral Load", 50));
-            Assert.Equal(new[] { "Total Distance|0.00|200.00|True|+100.00 %", "Average Time||4h|True|+100.00 %" },
-                Compare(current, optimized).Where(i => i.StartsWith("Total Distance") || i.StartsWith("Average Time")));
+            Assert.Equal(new[] { "Total Distance|0.00|200.00|True|+100.00 %", "Average Time||4h|True|+100.00 %", "Utilization Range|0.00 % - 0.00 %|30.00 % - 70.00 %|False|" },
+                Compare(current, optimized).Where(i => i.StartsWith("Total Distance") || i.StartsWith("Average Time") || i.StartsWith("Utilization Range")));
             // The map comparison matches links by the codes at both ends (the map layers
             // themselves declare WPF brushes and cannot load here).
             var common = NetworkLayerComparer.Compare(ReferralLinkage.List().Where(l => l.TestType.Equals(_cd4)).ToList<ISiteLinkage>(), run.Results.ToList<ISiteLinkage>());
             Assert.Equal(new[] { "Clinic 1>Lab A" }, common.Select(l => l.Site.Code + ">" + l.TestSite.Code));
+            // Lab D's CD4 and EID links without a test site match the run's unassigned lab D, once.
+            NewLinkage(_cd4, _labD, null);
+            NewLinkage(_eid, _labD, null);
+            common = NetworkLayerComparer.Compare(ReferralLinkage.List().ToList<ISiteLinkage>(), run.Results.ToList<ISiteLinkage>());
+            Assert.Equal(new[] { "Clinic 1>Lab A", "Lab D>" }, common.Select(l => l.Site.Code + ">" + l.TestSite?.Code));
         }
 
         [Fact]

@@ -13,8 +13,8 @@ namespace FenleZa.LabEQIP.Desktop.Core
             if(ReferenceEquals(x, null) || ReferenceEquals(y, null))
                 return false;
 
-            // Throws if Site is null on x; GetHashCode, by contrast, treats null parts as 0.
-            return x.Site.Equals(y.Site) && x.TestSite.Equals(y.TestSite);
+            // Null parts are compared as GetHashCode treats them: a null part equals only null.
+            return object.Equals(x.Site, y.Site) && object.Equals(x.TestSite, y.TestSite);
         }
 
         public int GetHashCode(ISiteLinkage x)

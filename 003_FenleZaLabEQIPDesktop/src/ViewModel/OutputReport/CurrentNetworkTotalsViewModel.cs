@@ -65,6 +65,7 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.OutputReport {
       TotalUtilization = 0;
       AverageUtilization = 0;
       Coverage = 0;
+      UtilizationRange = new UtilizationRange();
 
       double circuity = _settingsManager.Optimization_CircuityFactor;
       // Under Miles the setting is in mph, while the distances are in km.
@@ -108,8 +109,7 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.OutputReport {
       // DefaultIfEmpty makes an empty set average to 0 instead of throwing.
       AverageUtilization = displayData.Select(ts => ts.Utilization).DefaultIfEmpty().Average();
 
-      // With no sites the range keeps its previous value, because it is only replaced when data
-      // exists.
+      // With no sites the range stays at its reset value of 0 - 0.
       if (displayData.Any()) {
         var min = displayData.Select(ts => ts.Utilization).Min();
         var max = displayData.Select(ts => ts.Utilization).Max();

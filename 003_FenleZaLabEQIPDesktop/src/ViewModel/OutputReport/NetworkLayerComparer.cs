@@ -26,7 +26,7 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.OutputReport {
     /// SiteLinkageComparer.
     /// </summary>
     public static IList<ISiteLinkage> Compare(IList<ISiteLinkage> linkages1, IList<ISiteLinkage> linkages2) {
-      List<ISiteLinkage> result = linkages1.Where(l1 => linkages2.FirstOrDefault(l2 => l2.Site.Code == l1.Site.Code && l2.TestSite.Code == l1.TestSite.Code) != null)
+      List<ISiteLinkage> result = linkages1.Where(l1 => linkages2.FirstOrDefault(l2 => l2.Site.Code == l1.Site.Code && l2.TestSite?.Code == l1.TestSite?.Code) != null)
                                                    .Distinct(new SiteLinkageComparer())
                                                    .ToList();
       return result;

@@ -417,6 +417,13 @@ namespace FenleZa.LabEQIP.Tests
             Assert.Equal(new[] { ("Lab A", 0d, 70d, 0d), ("Lab B", 0, 0.2, 0), ("Lab C", 100, 0, 0), ("Lab D", 0, 0, 100) },
                 chart.Scores.Select(s => (s.SiteName, s.PassedScore, s.FailedScore, s.NotAvailableScore)));
             Assert.Equal((1, 2, 1), (chart.ScoresPassed, chart.ScoresFailed, chart.ScoresNotAvailable));
+            // A saved site resets the region to all regions, and the chart follows.
+            _labA.AdministrativeRegion = "North";
+            _labA.Save();
+            chart.SelectedRegion = "North";
+            Assert.Single(chart.Scores);
+            _clinic1.Save();
+            Assert.Equal(4, chart.Scores.Count);
         }
 
         [Fact]
@@ -430,6 +437,10 @@ namespace FenleZa.LabEQIP.Tests
             Assert.Equal(new[] { DateTime.Today.AddDays(-2), DateTime.Today }.Select(d => d.ToString("MM/dd/yyyy")), chart.Labels);
             Assert.Equal(new[] { (0d, 50d), (1, 70) }, chart.Scores.Select(p => (p.X, p.Y)));
             Assert.Equal((-1d, 3d), (chart.AbsoluteMinimumX, chart.AbsoluteMaximumX));
+            // A saved result resets the sample to all samples, and the chart follows.
+            chart.SelectedSample = "S2";
+            NewResult(_labB, _cd4, "S3", 60);
+            Assert.Equal(2, chart.Scores.Count);
             chart.SelectedSite = _labD;
             Assert.Equal(new[] { (0d, 0d) }, chart.Scores.Select(p => (p.X, p.Y)));
         }

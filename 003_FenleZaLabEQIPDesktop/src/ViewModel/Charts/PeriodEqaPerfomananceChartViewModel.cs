@@ -262,8 +262,9 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.Charts
 
             var regions = CSDatabase.GetScalarList<string>(@"SELECT DISTINCT AdministrativeRegion FROM Site ORDER BY AdministrativeRegion");
             Regions.AddRange(regions);
-            // Resets to the empty entry, meaning "all regions", whenever sites change.
-            _selectedRegion = Regions.First();
+            // Resets to the empty entry, meaning "all regions", whenever sites change; the setter
+            // reloads the chart when another region was selected.
+            SelectedRegion = Regions.First();
             RaisePropertyChanged(() => Regions);
             RaisePropertyChanged(() => SelectedRegion);
         }

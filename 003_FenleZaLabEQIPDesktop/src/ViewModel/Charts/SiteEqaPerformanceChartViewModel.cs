@@ -109,8 +109,9 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.Charts
             var samples = CSDatabase.GetScalarList<string>(@"SELECT DISTINCT Sample FROM EqaResult WHERE TestTypeId = @TestTypeId", "@TestTypeId", _selectedTestType.Id);
             foreach (var sample in samples)
                 Samples.Add(sample);
-            // The empty entry means all samples; the field is set directly to skip a chart reload.
-            _selectedSample = Samples.First();
+            // The empty entry means all samples; the setter reloads the chart when another sample
+            // was selected.
+            SelectedSample = Samples.First();
             RaisePropertyChanged(() => SelectedSample);
             RaisePropertyChanged(() => Samples);
         }

@@ -27,8 +27,8 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.Map
         {
             Linkages = linkages.Cast<ISiteLinkage>();
             var linkageSiteIds = Linkages.Select(item => item.Site.Id).ToList();
-            // Every linkage must have a TestSite here, since its Id is read without a null check.
-            var linkageTestSiteIds = Linkages.Select(item => item.TestSite.Id).ToList();
+            // A linkage without a TestSite adds no test site id.
+            var linkageTestSiteIds = Linkages.Where(item => item.TestSite != null).Select(item => item.TestSite.Id).ToList();
             var testSitesInfoIds = testSitesInfos.Select(item => item.Site.Id).ToList();
             Sites = _sites.Where(s => !linkageSiteIds.Contains(s.Id) && !linkageTestSiteIds.Contains(s.Id) &&
                 !testSitesInfoIds.Contains(s.Id))

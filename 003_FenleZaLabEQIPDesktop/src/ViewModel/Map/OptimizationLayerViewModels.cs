@@ -131,11 +131,11 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.Map
 					{
 						ISite resultTestSite = _allSites.FirstOrDefault(s => { int i = s.Id; var i1 = siteLinkage.TestSiteId; return i == i1.GetValueOrDefault() ? i1.HasValue : false; });
 
-						// The key is one per test type, so two linkages with the same test type
-						// for one site would make Add throw. A test site missing from the cache
-						// gives a null value.
-						metadata.Add(String.Format("[{0}] TestSite", siteLinkage.TestType),
-							resultTestSite != null ? resultTestSite.Name : null);
+						// The key is one per test type, so the indexer lets a second linkage with
+						// the same test type overwrite the entry instead of throwing. A test site
+						// missing from the cache gives a null value.
+						metadata[String.Format("[{0}] TestSite", siteLinkage.TestType)] =
+							resultTestSite != null ? resultTestSite.Name : null;
 					}
 				}
 			}
@@ -248,11 +248,11 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.Map
 		protected void ModelUpdatedEventHandler(object sender, PropertyChangedEventArgs e)
 		{
 			// Every change to a persisted property saves the model at once. HasErrors and
-			// HasChanges are state flags, and IsEnabled, Order and Name live only in this
+			// HasChanges are state flags, and IsEnabled, Order, Name and Sites live only in this
 			// view-model, so none of them triggers a save.
 			if (e.PropertyName != "HasErrors" && e.PropertyName != "HasChanges"
 				&& e.PropertyName != "IsEnabled" && e.PropertyName != "Order"
-				&& e.PropertyName != "Name"
+				&& e.PropertyName != "Name" && e.PropertyName != "Sites"
 				)
 				Model.Save();
 		}

@@ -36,7 +36,7 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.OutputReport {
       TestSites = testSitesInfos.Select<TestSitesInfo, ISite>(t => t.Site).Distinct().ToList();
       // A site is unassigned only when it is neither end of a filtered linkage and not a test site
       // of the chosen type.
-      UnassignedSites = _sites.Where(s => filteredResults.FirstOrDefault(l => l.Site.Equals(s) || l.TestSite.Equals(s)) == null && 
+      UnassignedSites = _sites.Where(s => filteredResults.FirstOrDefault(l => l.Site.Equals(s) || s.Equals(l.TestSite)) == null && 
         testSitesInfos.FirstOrDefault(t => t.Site.Equals(s)) == null).Distinct().Select<Site, ISite>(s => s).ToList();
 
       RaisePropertyChanged(() => Linkages       );

@@ -289,9 +289,9 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.ScreenViewModels
             return string.Empty;
         }
 
-        private string AskAboutNewName(string existingName = null)
+        private string AskAboutNewName(string existingName = null, string rejectedName = null)
         {
-            string newLayerName = existingName ?? StringResources.Untitled;
+            string newLayerName = rejectedName ?? existingName ?? StringResources.Untitled;
             var dialog = new InputDialog(
                 title: StringResources.Map_SaveConfirmation, 
                 question: StringResources.Map_EnterNewName, 
@@ -313,7 +313,7 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.ScreenViewModels
                     messageBoxText: StringResources.Map_LayerExists, 
                     caption: StringResources.Map_MapLayers, 
                     button: System.Windows.MessageBoxButton.OK);
-                return AskAboutNewName(newLayerName);
+                return AskAboutNewName(existingName, newLayerName);
             }
 
             return newLayerName;

@@ -195,9 +195,9 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.Map
 
         protected void ModelUpdatedEventHandler(object sender, PropertyChangedEventArgs e)
         {
-            // The in-memory only properties are skipped so that toggling visibility, order or name
-            // does not write the model.
-            if (e.PropertyName == "HasErrors" || e.PropertyName == "HasChanges" || e.PropertyName == "IsEnabled" || e.PropertyName == "Order" || e.PropertyName == "Name")
+            // The in-memory only properties are skipped so that toggling visibility, order or name,
+            // or reloading the linkages, does not write the model.
+            if (e.PropertyName == "HasErrors" || e.PropertyName == "HasChanges" || e.PropertyName == "IsEnabled" || e.PropertyName == "Order" || e.PropertyName == "Name" || e.PropertyName == "Linkages")
                 return;
             Model.Save();
         }

@@ -288,6 +288,8 @@ namespace FenleZa.LabEQIP.Tests
         public void EqaPerformanceLayerAveragesTheNewestScorePerSampleAgainstThePassingThreshold()
         {
             SeedResults();
+            // A link without a test site supports no test site.
+            NewLinkage(_cd4, _labD, null);
             var layer = EQAPerformanceMapLayer.New();
             layer.Layer = MapLayer.New();
             layer.TestType = _cd4;

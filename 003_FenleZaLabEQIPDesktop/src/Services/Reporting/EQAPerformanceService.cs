@@ -47,7 +47,7 @@ namespace FenleZa.LabEQIP.Desktop.Services.Reporting
                 var supportingLabs =
                     _linkages.Where(
                         l =>
-                        l.TestSiteModel.Equals(tsi.Site) &&
+                        tsi.Site.Equals(l.TestSiteModel) &&
                         l.TestType.Equals(testType)).Select(l => l.SiteModel).ToArray();
 
                 // Only equipment matching the site's primary, secondary or tertiary slot counts.

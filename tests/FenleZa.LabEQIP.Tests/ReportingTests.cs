@@ -288,6 +288,8 @@ namespace FenleZa.LabEQIP.Tests
         public void EqaPerformanceLayerAveragesTheNewestScorePerSampleAgainstThePassingThreshold()
         {
             SeedResults();
+            // A link without a test site supports no test site.
+            NewLinkage(_cd4, _labD, null);
             var layer = EQAPerformanceMapLayer.New();
             layer.Layer = MapLayer.New();
             layer.TestType = _cd4;
@@ -363,14 +365,20 @@ namespace FenleZa.LabEQIP.Tests
                     "Unassigned Sites|4|4||+0.00 %"
                 },
                 Compare(current, optimized));
-            // A test type without links: no averages, and a change from zero counts as 100 %.
+            // A test type without links or test sites: no averages nor range, and a change from
+            // zero counts as 100 %.
             current.Calculate(NewTestType("Viral Load", 50));
-            Assert.Equal(new[] { "Total Distance|0.00|200.00|True|+100.00 %", "Average Time||4h|True|+100.00 %" },
-                Compare(current, optimized).Where(i => i.StartsWith("Total Distance") || i.StartsWith("Average Time")));
+            Assert.Equal(new[] { "Total Distance|0.00|200.00|True|+100.00 %", "Average Time||4h|True|+100.00 %", "Utilization Range|0.00 % - 0.00 %|30.00 % - 70.00 %|False|" },
+                Compare(current, optimized).Where(i => i.StartsWith("Total Distance") || i.StartsWith("Average Time") || i.StartsWith("Utilization Range")));
             // The map comparison matches links by the codes at both ends (the map layers
             // themselves declare WPF brushes and cannot load here).
             var common = NetworkLayerComparer.Compare(ReferralLinkage.List().Where(l => l.TestType.Equals(_cd4)).ToList<ISiteLinkage>(), run.Results.ToList<ISiteLinkage>());
             Assert.Equal(new[] { "Clinic 1>Lab A" }, common.Select(l => l.Site.Code + ">" + l.TestSite.Code));
+            // Lab D's CD4 and EID links without a test site match the run's unassigned lab D, once.
+            NewLinkage(_cd4, _labD, null);
+            NewLinkage(_eid, _labD, null);
+            common = NetworkLayerComparer.Compare(ReferralLinkage.List().ToList<ISiteLinkage>(), run.Results.ToList<ISiteLinkage>());
+            Assert.Equal(new[] { "Clinic 1>Lab A", "Lab D>" }, common.Select(l => l.Site.Code + ">" + l.TestSite?.Code));
         }
 
         [Fact]
@@ -411,6 +419,13 @@ namespace FenleZa.LabEQIP.Tests
             Assert.Equal(new[] { ("Lab A", 0d, 70d, 0d), ("Lab B", 0, 0.2, 0), ("Lab C", 100, 0, 0), ("Lab D", 0, 0, 100) },
                 chart.Scores.Select(s => (s.SiteName, s.PassedScore, s.FailedScore, s.NotAvailableScore)));
             Assert.Equal((1, 2, 1), (chart.ScoresPassed, chart.ScoresFailed, chart.ScoresNotAvailable));
+            // A saved site resets the region to all regions, and the chart follows.
+            _labA.AdministrativeRegion = "North";
+            _labA.Save();
+            chart.SelectedRegion = "North";
+            Assert.Single(chart.Scores);
+            _clinic1.Save();
+            Assert.Equal(4, chart.Scores.Count);
         }
 
         [Fact]
@@ -424,6 +439,10 @@ namespace FenleZa.LabEQIP.Tests
             Assert.Equal(new[] { DateTime.Today.AddDays(-2), DateTime.Today }.Select(d => d.ToString("MM/dd/yyyy")), chart.Labels);
             Assert.Equal(new[] { (0d, 50d), (1, 70) }, chart.Scores.Select(p => (p.X, p.Y)));
             Assert.Equal((-1d, 3d), (chart.AbsoluteMinimumX, chart.AbsoluteMaximumX));
+            // A saved result resets the sample to all samples, and the chart follows.
+            chart.SelectedSample = "S2";
+            NewResult(_labB, _cd4, "S3", 60);
+            Assert.Equal(2, chart.Scores.Count);
             chart.SelectedSite = _labD;
             Assert.Equal(new[] { (0d, 0d) }, chart.Scores.Select(p => (p.X, p.Y)));
         }

@@ -124,12 +124,12 @@ namespace FenleZa.LabEQIP.Desktop.View.Map
 		{
 			var result = new List<GMapMarker>();
 
-			// Both ends must be geocoded, or the Value reads below would throw.
-			foreach (var linkage in linkages.Where(l => l.Site.IsGeocoded && l.TestSite.IsGeocoded))
+			// Both ends must be there and geocoded, or the Value reads below would throw.
+			foreach (var linkage in linkages.Where(l => l.Site.IsGeocoded && l.TestSite != null && l.TestSite.IsGeocoded))
 			{
 				// A linkage is common only when both the site code and the test site code match,
 				// in the same direction.
-				var inCommon = commonLinkages.FirstOrDefault(l2 => l2.Site.Code == linkage.Site.Code && l2.TestSite.Code == linkage.TestSite.Code) != null;
+				var inCommon = commonLinkages.FirstOrDefault(l2 => l2.Site.Code == linkage.Site.Code && l2.TestSite != null && l2.TestSite.Code == linkage.TestSite.Code) != null;
 
 				var from = new PointLatLng(linkage.Site.Latitude.Value, linkage.Site.Longitude.Value);
 				var to = new PointLatLng(linkage.TestSite.Latitude.Value, linkage.TestSite.Longitude.Value);

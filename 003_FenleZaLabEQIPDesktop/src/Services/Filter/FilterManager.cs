@@ -68,7 +68,8 @@ namespace FenleZa.LabEQIP.Desktop.Services.Filter
         {
             // Выполняем фильтрацию в отдлельном потоке для избежания подвисаний в UI
             var backgroundWorker = new BackgroundWorker();
-            backgroundWorker.DoWork += (sender, e) => e.Result = Apply(column, filterString);
+            // Runs are serialised: they share the calculator, the references and the result cache.
+            backgroundWorker.DoWork += (sender, e) => { lock (_filterResults) e.Result = Apply(column, filterString); };
             backgroundWorker.RunWorkerCompleted += (sender, e) =>
                                                        {
                                                            if (!e.Cancelled && e.Error == null && (Boolean) e.Result)
@@ -91,12 +92,15 @@ namespace FenleZa.LabEQIP.Desktop.Services.Filter
         /// </summary>
         public void ApplyFilter(Dictionary<String, String> filterCollection)
         {
-            _filterValues.Clear();
-            _filterResults.Clear();
-            
-            foreach (var filter in filterCollection)
+            lock (_filterResults)
             {
-                Apply(filter.Key, filter.Value);
+                _filterValues.Clear();
+                _filterResults.Clear();
+
+                foreach (var filter in filterCollection)
+                {
+                    Apply(filter.Key, filter.Value);
+                }
             }
 
             View.Refresh();

@@ -55,6 +55,8 @@ namespace FenleZa.LabEQIP.Tests
         [InlineData("alpha OR beta AND gamma", true)]
         [InlineData("(alpha OR beta) AND gamma", false)]
         [InlineData("gamma and beta or alpha", true)]
+        [InlineData("alpha OR beta) AND gamma", false)]
+        [InlineData("alpha) OR beta", true)]
         public void AndBindsTighterThanOrAndParenthesesRegroup(string expression, bool expected)
         {
             Assert.Equal(expected, new PostfixNotationExpression().Calculate(expression, "SN-42 Alpha", new BaseComparator()));

@@ -114,7 +114,8 @@ namespace FenleZa.LabEQIP.Desktop.Services.Filter
                             while (notationToken != "(")
                             {
                                 result.Add(notationToken);
-                                notationToken = notationStack.Pop();
+                                // An unmatched ')' closes everything before it.
+                                notationToken = (notationStack.Count > 0) ? notationStack.Pop() : "(";
                             }
                         }
                         else if (_operators[token] > _operators[notationStack.Peek()])
@@ -126,7 +127,7 @@ namespace FenleZa.LabEQIP.Desktop.Services.Filter
                             notationStack.Push(token);
                         }
                     }
-                    else notationStack.Push(token);
+                    else if (!token.Equals(")")) notationStack.Push(token);   // An unmatched ')' on an empty stack is dropped.
                 }
                 else result.Add(token);
             }

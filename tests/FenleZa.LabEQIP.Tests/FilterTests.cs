@@ -78,7 +78,7 @@ namespace FenleZa.LabEQIP.Tests
         [InlineData("IsExcluded", "yes", true)]
         [InlineData("IsExcluded", "= no", false)]
         [InlineData("IsExcluded", "<> false", true)]
-        [InlineData("NoSuchColumn", "x", true)]
+        [InlineData("NoSuchColumn", "x", false)]
         public void EachColumnTypeComparesInItsOwnWay(string column, string expression, bool expected)
         {
             var info = TestSitesInfo.New();

@@ -30,7 +30,7 @@ namespace FenleZa.LabEQIP.Desktop.Services.Filter.Collections
         public FilterReference GetFilterReference(Object item, String propertyName)
         {
             var reference = Find(propertyName);   // Пытаемся получить из кеша
-            if (reference == null && item != null)   // Если не получилось
+            if (reference == null && item != null && GetProperty(item.GetType(), propertyName) != null)   // Если не получилось
             {
                 reference = Add(item.GetType(), propertyName);  // То создаем новую ссылку
             }

@@ -181,7 +181,7 @@ namespace FenleZa.LabEQIP.Desktop.Services.Filter
 
         /// <summary>
         /// A comparison takes the most recent operand. With none, it compares against an empty
-        /// string.
+        /// string. The quote-based null tests take no operand.
         /// </summary>
         private Boolean? CurrentCalculate(Object propertyValue, Stack<String> stack, BaseComparator comparator, String operation)
         {
@@ -193,7 +193,7 @@ namespace FenleZa.LabEQIP.Desktop.Services.Filter
                     return And(propertyValue, stack, comparator);
                 default:
                     // The compared value is popped, so a comparison consumes its operand.
-                    if (stack.Count > 0) return comparator.Compare(propertyValue, stack.Pop(), operation);
+                    if (stack.Count > 0 && !_unaryOperators.Contains(operation)) return comparator.Compare(propertyValue, stack.Pop(), operation);
                     return comparator.Compare(propertyValue, String.Empty, operation);
             }
         }

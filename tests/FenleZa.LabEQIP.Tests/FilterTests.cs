@@ -67,6 +67,7 @@ namespace FenleZa.LabEQIP.Tests
         [InlineData("PrimaryEquipSerial", "sn-_2*", true)]
         [InlineData("PrimaryEquipSerial", "= sn-42", false)]
         [InlineData("PrimaryEquipSerial", "NOTLIKE beta", true)]
+        [InlineData("PrimaryEquipSerial", "NOTLIKE sn-*", false)]
         [InlineData("PrimaryEquipSerial", "= beta AND \"", false)]
         [InlineData("Notes1", "\"=", true)]
         [InlineData("PrimaryEquipSerial", "\"=", false)]

@@ -58,9 +58,7 @@ namespace FenleZa.LabEQIP.Desktop.Services.Filter.Comparator
 
         protected virtual Boolean NotLike(Object propertyValue, String filterValue)
         {
-            var property = CaseSensitiveValue(propertyValue);
-            var filter = CaseSensitiveValue(filterValue);
-            return !property.Contains(filter);
+            return !Like(propertyValue, filterValue);
         }
 
         /// <summary>

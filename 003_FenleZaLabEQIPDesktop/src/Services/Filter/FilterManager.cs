@@ -164,7 +164,7 @@ namespace FenleZa.LabEQIP.Desktop.Services.Filter
             var result = default(Boolean?);
             try
             {
-                var filterReference = _filterReferences.GetFilterReference(item, column);
+                var filterReference = _filterReferences.GetFilterReference(item, column, _isCaseSensitive);
                 
                 Object propertyValue = (filterReference.PropertyInfo != null)
                                        ? filterReference.PropertyInfo.GetValue(item, null) 
@@ -207,7 +207,7 @@ namespace FenleZa.LabEQIP.Desktop.Services.Filter
         /// </summary>
         private Boolean CanApplyFilter(String column, String filterInput)
         {
-            var filterReference = _filterReferences.GetFilterReference(typeof(T), column);
+            var filterReference = _filterReferences.GetFilterReference(typeof(T), column, _isCaseSensitive);
 
             if (_postfixCalculator.Calculate(filterInput, filterReference.Comparator.DefaultValue, filterReference.Comparator) != null)
             {

@@ -174,7 +174,8 @@ namespace FenleZa.LabEQIP.Desktop.Services.Filter
                     break;
 
                 if (!_operators.ContainsKey(token)) stack.Push(token);
-                else stack.Push(CurrentCalculate(propertyValue, stack, comparator, token).ToString());
+                else if (CurrentCalculate(propertyValue, stack, comparator, token) is Boolean value) stack.Push(value.ToString());
+                else return null;   // AND or OR short of an operand: the expression cannot be evaluated.
             }
             return TryGetResult(propertyValue, stack, comparator);
         }

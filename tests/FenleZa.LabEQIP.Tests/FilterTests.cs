@@ -55,6 +55,8 @@ namespace FenleZa.LabEQIP.Tests
         [InlineData("alpha OR beta AND gamma", true)]
         [InlineData("(alpha OR beta) AND gamma", false)]
         [InlineData("gamma and beta or alpha", true)]
+        [InlineData("alpha OR beta) AND gamma", false)]
+        [InlineData("alpha) OR beta", true)]
         public void AndBindsTighterThanOrAndParenthesesRegroup(string expression, bool expected)
         {
             Assert.Equal(expected, new PostfixNotationExpression().Calculate(expression, "SN-42 Alpha", new BaseComparator()));
@@ -65,6 +67,8 @@ namespace FenleZa.LabEQIP.Tests
         [InlineData("PrimaryEquipSerial", "sn-_2*", true)]
         [InlineData("PrimaryEquipSerial", "= sn-42", false)]
         [InlineData("PrimaryEquipSerial", "NOTLIKE beta", true)]
+        [InlineData("PrimaryEquipSerial", "NOTLIKE sn-*", false)]
+        [InlineData("PrimaryEquipSerial", "= beta AND \"", false)]
         [InlineData("Notes1", "\"=", true)]
         [InlineData("PrimaryEquipSerial", "\"=", false)]
         [InlineData("MonthUsage", "2", false)]
@@ -76,7 +80,7 @@ namespace FenleZa.LabEQIP.Tests
         [InlineData("IsExcluded", "yes", true)]
         [InlineData("IsExcluded", "= no", false)]
         [InlineData("IsExcluded", "<> false", true)]
-        [InlineData("NoSuchColumn", "x", true)]
+        [InlineData("NoSuchColumn", "x", false)]
         public void EachColumnTypeComparesInItsOwnWay(string column, string expression, bool expected)
         {
             var info = TestSitesInfo.New();

@@ -68,7 +68,8 @@ namespace FenleZa.LabEQIP.Desktop.Services.Filter
         {
             // Выполняем фильтрацию в отдлельном потоке для избежания подвисаний в UI
             var backgroundWorker = new BackgroundWorker();
-            backgroundWorker.DoWork += (sender, e) => e.Result = Apply(column, filterString);
+            // Runs are serialised: they share the calculator, the references and the result cache.
+            backgroundWorker.DoWork += (sender, e) => { lock (_filterResults) e.Result = Apply(column, filterString); };
             backgroundWorker.RunWorkerCompleted += (sender, e) =>
                                                        {
                                                            if (!e.Cancelled && e.Error == null && (Boolean) e.Result)
@@ -91,12 +92,15 @@ namespace FenleZa.LabEQIP.Desktop.Services.Filter
         /// </summary>
         public void ApplyFilter(Dictionary<String, String> filterCollection)
         {
-            _filterValues.Clear();
-            _filterResults.Clear();
-            
-            foreach (var filter in filterCollection)
+            lock (_filterResults)
             {
-                Apply(filter.Key, filter.Value);
+                _filterValues.Clear();
+                _filterResults.Clear();
+
+                foreach (var filter in filterCollection)
+                {
+                    Apply(filter.Key, filter.Value);
+                }
             }
 
             View.Refresh();
@@ -160,7 +164,7 @@ namespace FenleZa.LabEQIP.Desktop.Services.Filter
             var result = default(Boolean?);
             try
             {
-                var filterReference = _filterReferences.GetFilterReference(item, column);
+                var filterReference = _filterReferences.GetFilterReference(item, column, _isCaseSensitive);
                 
                 Object propertyValue = (filterReference.PropertyInfo != null)
                                        ? filterReference.PropertyInfo.GetValue(item, null) 
@@ -203,7 +207,7 @@ namespace FenleZa.LabEQIP.Desktop.Services.Filter
         /// </summary>
         private Boolean CanApplyFilter(String column, String filterInput)
         {
-            var filterReference = _filterReferences.GetFilterReference(typeof(T), column);
+            var filterReference = _filterReferences.GetFilterReference(typeof(T), column, _isCaseSensitive);
 
             if (_postfixCalculator.Calculate(filterInput, filterReference.Comparator.DefaultValue, filterReference.Comparator) != null)
             {

@@ -114,7 +114,8 @@ namespace FenleZa.LabEQIP.Desktop.Services.Filter
                             while (notationToken != "(")
                             {
                                 result.Add(notationToken);
-                                notationToken = notationStack.Pop();
+                                // An unmatched ')' closes everything before it.
+                                notationToken = (notationStack.Count > 0) ? notationStack.Pop() : "(";
                             }
                         }
                         else if (_operators[token] > _operators[notationStack.Peek()])
@@ -126,7 +127,7 @@ namespace FenleZa.LabEQIP.Desktop.Services.Filter
                             notationStack.Push(token);
                         }
                     }
-                    else notationStack.Push(token);
+                    else if (!token.Equals(")")) notationStack.Push(token);   // An unmatched ')' on an empty stack is dropped.
                 }
                 else result.Add(token);
             }
@@ -173,14 +174,15 @@ namespace FenleZa.LabEQIP.Desktop.Services.Filter
                     break;
 
                 if (!_operators.ContainsKey(token)) stack.Push(token);
-                else stack.Push(CurrentCalculate(propertyValue, stack, comparator, token).ToString());
+                else if (CurrentCalculate(propertyValue, stack, comparator, token) is Boolean value) stack.Push(value.ToString());
+                else return null;   // AND or OR short of an operand: the expression cannot be evaluated.
             }
             return TryGetResult(propertyValue, stack, comparator);
         }
 
         /// <summary>
         /// A comparison takes the most recent operand. With none, it compares against an empty
-        /// string.
+        /// string. The quote-based null tests take no operand.
         /// </summary>
         private Boolean? CurrentCalculate(Object propertyValue, Stack<String> stack, BaseComparator comparator, String operation)
         {
@@ -192,7 +194,7 @@ namespace FenleZa.LabEQIP.Desktop.Services.Filter
                     return And(propertyValue, stack, comparator);
                 default:
                     // The compared value is popped, so a comparison consumes its operand.
-                    if (stack.Count > 0) return comparator.Compare(propertyValue, stack.Pop(), operation);
+                    if (stack.Count > 0 && !_unaryOperators.Contains(operation)) return comparator.Compare(propertyValue, stack.Pop(), operation);
                     return comparator.Compare(propertyValue, String.Empty, operation);
             }
         }

@@ -251,5 +251,32 @@ namespace FenleZa.LabEQIP.Tests
             Assert.True(completion.Cancelled);
             Assert.Empty(Results(run));
         }
+
+        [Fact]
+        public void CancelAsTheRunEndsLeavesTheThreadThatRanItAlone()
+        {
+            var service = NewService();
+            Thread worker = null;
+            service.TestTypeSolvingChanged += (sender, e) => worker = Thread.CurrentThread;
+            // The run has ended, and its completion is still on its way to the screen.
+            Assert.Null(Optimize(service).Completion.Result);
+            // Later work of the pool that lands on the same thread waits there for the cancel.
+            var landed = new ManualResetEventSlim();
+            var aborted = new TaskCompletionSource<bool>();
+            Assert.True(SpinWait.SpinUntil(() =>
+            {
+                ThreadPool.QueueUserWorkItem(state =>
+                {
+                    if (Thread.CurrentThread != worker || landed.IsSet) return;
+                    try { landed.Set(); aborted.Task.Wait(1000); aborted.TrySetResult(false); }
+                    catch (ThreadAbortException) { Thread.ResetAbort(); aborted.TrySetResult(true); }
+                });
+                return landed.Wait(10);
+            }, TimeSpan.FromSeconds(30)));
+
+            service.Cancel();
+
+            Assert.False(aborted.Task.Result);
+        }
     }
 }

@@ -24,6 +24,10 @@ namespace FenleZa.LabEQIP.Desktop.Services.Classification {
                 e.Cancel = true;
                 Thread.ResetAbort();
             }
+            finally {
+                // The thread goes back to the pool, where Abort must no longer reach it.
+                _workerThread = null;
+            }
         }
 
         public void Abort() {

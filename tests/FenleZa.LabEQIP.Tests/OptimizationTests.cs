@@ -193,11 +193,15 @@ namespace FenleZa.LabEQIP.Tests
         public void TransitTimeOverrideTakesThePlaceOfTheComputedTime()
         {
             // Ten minutes from S2 to B, against 2h 40m computed: A then keeps S3, as it can hold two.
-            var transitTime = TransitTimeOverride.New();
-            transitTime.Site1 = Site.ReadFirst("Code = @Code", "@Code", "B");
-            transitTime.Site2 = Site.ReadFirst("Code = @Code", "@Code", "S2");
-            transitTime.Time = "10m";
-            transitTime.Save();
+            // One from U, which has no coordinates, is left out.
+            foreach (var sites in new[] { "B S2", "U A" })
+            {
+                var transitTime = TransitTimeOverride.New();
+                transitTime.Site1 = Site.ReadFirst("Code = @Code", "@Code", sites.Split(' ')[0]);
+                transitTime.Site2 = Site.ReadFirst("Code = @Code", "@Code", sites.Split(' ')[1]);
+                transitTime.Time = "10m";
+                transitTime.Save();
+            }
 
             var results = Results(Optimize().Run);
 

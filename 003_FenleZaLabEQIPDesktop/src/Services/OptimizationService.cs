@@ -46,9 +46,9 @@ namespace FenleZa.LabEQIP.Desktop.Services
 
             var speed = ConvertSpeedToKmPerHour(_settingsManager);
 
-            // Each override must name two geocoded sites, or First throws. The query runs lazily,
-            // so _points must already be filled when the solver enumerates it.
-            var relations = timeStatistics.Select(ConvertToRelation);
+            // An override naming a site without coordinates has no points to join and is left out.
+            // The query runs lazily, so _points must already be filled when the solver enumerates it.
+            var relations = timeStatistics.Where(t => t.Site1.IsGeocoded && t.Site2.IsGeocoded).Select(ConvertToRelation);
             var cutoffTicks = TimeSpanConverter.ConvertToTimeSpan(_settingsManager.Optimization_CutOff).Ticks;
 
             _gapSolver = new GapSolver(_calculations, _settingsManager.Optimization_CircuityFactor,
@@ -69,13 +69,16 @@ namespace FenleZa.LabEQIP.Desktop.Services
             if (_domain != null)
             {
                 AppDomain.Unload(_domain);
+                _domain = null;
             }
         }
 
         public void DoTestSiteAssignmentsAsync(Action<string> onCompleted,
             OptimizationRun run, IEnumerable<TestSitesInfo> testSites, params TestType[] testTypes)
         {
-            // A fresh domain is created per call, and Cancel unloads only the latest one.
+            // A fresh domain is created per call; an earlier call's one is unloaded first, and
+            // Cancel unloads the latest one.
+            if (_domain != null) AppDomain.Unload(_domain);
             _domain = AppDomain.CreateDomain("OptimizationService");
 
             _worker = new AbortableBackgroundWorker();
@@ -84,10 +87,11 @@ namespace FenleZa.LabEQIP.Desktop.Services
             _worker.RunWorkerCompleted += (sender, e) =>
             {
                 // A cancelled run never calls onCompleted. A null result means all sites were
-                // assigned; otherwise the string is an error or the list of unassigned counts.
+                // assigned; otherwise the string is an error, one the work threw included, or the
+                // list of unassigned counts.
                 if (!e.Cancelled)
                     Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.SystemIdle,
-                        new Action(() => onCompleted((string) e.Result)));
+                        new Action(() => onCompleted(e.Error != null ? e.Error.Message : (string) e.Result)));
             };
 
             // The worker is started from inside the new domain so that Cancel can unload it.

@@ -237,6 +237,8 @@ namespace FenleZa.LabEQIP.Desktop.Services.Classification
             var result = new double[_equationSize];
 
             var returnCode = _lpSolver.Solve(ref result);
+            // A failed solve leaves no assignment to read, as an infeasible one does.
+            if (returnCode != 0) throw new Exception(StringResources.Optimization_NoSolutions);
             _clusters.ForEach(c => c.Clear());
             for (var i = 0; i < result.Length; i++)
             {
@@ -250,6 +252,8 @@ namespace FenleZa.LabEQIP.Desktop.Services.Classification
 
                 _clusters[clusterIndex].Items.Add(_pointToClassify[pointIndex]);
             }
+            // A point left in no cluster is unclassified, as are those beyond the cut-off.
+            _unclassifiedPoints.AddRange(_pointToClassify.Where(p => !_clusters.Any(c => c.Items.Contains(p))));
             Debug.WriteLine(StringResources.Optimization_ReturnCode + returnCode);
         }
 

@@ -134,8 +134,8 @@ namespace FenleZa.LabEQIP.Desktop.Services.Classification
             // The model is written out before solving, so the log still holds it if solving fails.
             LpSolve55Wrapper.write_lp(_lp, _lastCalculationPath);
             // Only an lp_solve result of 0 (optimal) counts as success; every other solver status
-            // becomes 5.
-            _returnCode = LpSolve55Wrapper.solve(_lp) == 0 ? 0 : 5;
+            // becomes 5. A constraint or objective that failed to be added keeps its code 3 or 4.
+            _returnCode = LpSolve55Wrapper.solve(_lp) == 0 ? Math.Max(_returnCode, 0) : 5;
             // results must hold at least as many entries as there are columns.
             LpSolve55Wrapper.get_variables(_lp, results);
 

@@ -26,8 +26,11 @@ namespace FenleZa.LabEQIP.Desktop.Services.Clipboard
 			var entity = CSObject<OptimizationResult>.New();
 			entity.Site = GetNext<OptimizationSite>(enumerator);
 			if (entity.Site == null) return null;
+			// A site is found by its name; its code, latitude and longitude are passed over.
+			for (var i = 0; i < 3; i++) enumerator.MoveNext();
 			entity.TestSite = GetNext<OptimizationSite>(enumerator);
 			if (entity.TestSite == null) return null;
+			for (var i = 0; i < 3; i++) enumerator.MoveNext();
 			entity.TestType = GetNextString(enumerator);
 			if (entity.TestType == null) return null;
 			var distance = GetNextDouble(enumerator);
@@ -45,15 +48,15 @@ namespace FenleZa.LabEQIP.Desktop.Services.Clipboard
 		protected override IEnumerable<string> GetFields(OptimizationResult optimizationResult)
 		{
 			// Each site writes four fields (name, code, latitude, longitude), so a row has 11
-			// fields in all.
+			// fields in all; an unassigned site's missing test site writes four empty ones.
 			yield return optimizationResult.Site.Name;
 			yield return optimizationResult.Site.Code;
 			yield return optimizationResult.Site.Latitude.ToString();
 			yield return optimizationResult.Site.Longitude.ToString();
-			yield return optimizationResult.TestSite.Name;
-			yield return optimizationResult.TestSite.Code;
-			yield return optimizationResult.TestSite.Latitude.ToString();
-			yield return optimizationResult.TestSite.Longitude.ToString();
+			yield return optimizationResult.TestSite?.Name;
+			yield return optimizationResult.TestSite?.Code;
+			yield return optimizationResult.TestSite?.Latitude.ToString();
+			yield return optimizationResult.TestSite?.Longitude.ToString();
 			yield return optimizationResult.TestType;
 			yield return
 				SimpleIoc.Default.GetInstance<ISettingsManager>().Optimization_UnitsOfMeasure ==

@@ -275,8 +275,9 @@ namespace FenleZa.LabEQIP.Desktop.Services
                     else
                         t.Rollback();
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    Logger.Error(ex, "Import: {0}", ex.Message);
                     result = false;
                     t.Rollback();
                 }
@@ -323,9 +324,11 @@ namespace FenleZa.LabEQIP.Desktop.Services
 
         private string GetTempFileName()
         {
-            var fileName = string.Format("master_data_{0}", Path.GetFileName(Path.GetTempFileName()));
-            // Gives the temp name an .xlsx extension. The empty file GetTempFileName creates is
-            // left behind.
+            var tempFileName = Path.GetTempFileName();
+            // Only the name is taken: the empty file the call creates goes.
+            File.Delete(tempFileName);
+            var fileName = string.Format("master_data_{0}", Path.GetFileName(tempFileName));
+            // Gives the temp name an .xlsx extension.
             return Path.Combine(Path.GetTempPath(), fileName).Replace(".tmp", ".xlsx");
         }
     }

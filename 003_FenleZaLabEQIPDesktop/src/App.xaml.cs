@@ -15,18 +15,19 @@ namespace FenleZa.LabEQIP.Desktop
             base.OnStartup(e);
             // Closing the main window ends the application, even if other windows are open.
             ShutdownMode = ShutdownMode.OnMainWindowClose;
-            _bootstrapper = new Bootstrapper();
-            // This is checked after the Bootstrapper has already run.
+            // A second copy stops before the Bootstrapper touches the database or shows a window.
             if (!AppSingleton.IsSingle)
             {
                 Current.Shutdown();
+                return;
             }
+            _bootstrapper = new Bootstrapper();
         }
 
         protected override void OnExit(ExitEventArgs e)
         {
             base.OnExit(e);
-            _bootstrapper.Dispose();
+            if (_bootstrapper != null) _bootstrapper.Dispose();
             // The mutex is released last, after the exit has been logged.
             AppSingleton.DisposeMutex();
         }

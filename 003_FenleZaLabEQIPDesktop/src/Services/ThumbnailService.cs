@@ -65,7 +65,7 @@ namespace FenleZa.LabEQIP.Desktop.Services
         }
 
         /// <summary>
-        /// FileMode.OpenOrCreate does not truncate, so bytes from a longer existing file stay after
+        /// FileMode.Create truncates an existing file, so nothing of a longer old file stays after
         /// the new PNG data. The cropped image is returned as well.
         /// </summary>
         public BitmapSource SaveThumbnail(UIElement source, String fileName)
@@ -76,7 +76,7 @@ namespace FenleZa.LabEQIP.Desktop.Services
 
             var pngbe = new PngBitmapEncoder { Frames = { thumbnail } };
 
-            using (var stream = File.Open(fileName, FileMode.OpenOrCreate, FileAccess.ReadWrite))
+            using (var stream = File.Open(fileName, FileMode.Create, FileAccess.ReadWrite))
             {
                 pngbe.Save(stream);
             }

@@ -91,8 +91,8 @@ namespace FenleZa.LabEQIP.Desktop.Services.ShpService
             // A fresh feature set is needed because points and lines cannot share one shapefile.
             mapFeatureSetExport = new FeatureSet();
             ExportLinkLayer(mapFeatureSetExport, optimizationLayer.LinkLayer, "Current Referral Network");
-            // Replace affects every ".shp" occurrence in the path, not only the extension.
-            mapFeatureSetExport.SaveAs(filePath.Replace(".shp","_links.shp"), true);
+            // "_links" goes before the extension, whatever its case, so the sites file stays.
+            mapFeatureSetExport.SaveAs(filePath.Insert(filePath.Length - System.IO.Path.GetExtension(filePath).Length, "_links"), true);
         }
 
         public void ExportSites(IEnumerable<ISite> sites, string filePath)

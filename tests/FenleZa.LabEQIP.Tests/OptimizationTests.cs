@@ -193,11 +193,15 @@ namespace FenleZa.LabEQIP.Tests
         public void TransitTimeOverrideTakesThePlaceOfTheComputedTime()
         {
             // Ten minutes from S2 to B, against 2h 40m computed: A then keeps S3, as it can hold two.
-            var transitTime = TransitTimeOverride.New();
-            transitTime.Site1 = Site.ReadFirst("Code = @Code", "@Code", "B");
-            transitTime.Site2 = Site.ReadFirst("Code = @Code", "@Code", "S2");
-            transitTime.Time = "10m";
-            transitTime.Save();
+            // One from U, which has no coordinates, is left out.
+            foreach (var sites in new[] { "B S2", "U A" })
+            {
+                var transitTime = TransitTimeOverride.New();
+                transitTime.Site1 = Site.ReadFirst("Code = @Code", "@Code", sites.Split(' ')[0]);
+                transitTime.Site2 = Site.ReadFirst("Code = @Code", "@Code", sites.Split(' ')[1]);
+                transitTime.Time = "10m";
+                transitTime.Save();
+            }
 
             var results = Results(Optimize().Run);
 
@@ -250,6 +254,33 @@ namespace FenleZa.LabEQIP.Tests
 
             Assert.True(completion.Cancelled);
             Assert.Empty(Results(run));
+        }
+
+        [Fact]
+        public void CancelAsTheRunEndsLeavesTheThreadThatRanItAlone()
+        {
+            var service = NewService();
+            Thread worker = null;
+            service.TestTypeSolvingChanged += (sender, e) => worker = Thread.CurrentThread;
+            // The run has ended, and its completion is still on its way to the screen.
+            Assert.Null(Optimize(service).Completion.Result);
+            // Later work of the pool that lands on the same thread waits there for the cancel.
+            var landed = new ManualResetEventSlim();
+            var aborted = new TaskCompletionSource<bool>();
+            Assert.True(SpinWait.SpinUntil(() =>
+            {
+                ThreadPool.QueueUserWorkItem(state =>
+                {
+                    if (Thread.CurrentThread != worker || landed.IsSet) return;
+                    try { landed.Set(); aborted.Task.Wait(1000); aborted.TrySetResult(false); }
+                    catch (ThreadAbortException) { Thread.ResetAbort(); aborted.TrySetResult(true); }
+                });
+                return landed.Wait(10);
+            }, TimeSpan.FromSeconds(30)));
+
+            service.Cancel();
+
+            Assert.False(aborted.Task.Result);
         }
     }
 }

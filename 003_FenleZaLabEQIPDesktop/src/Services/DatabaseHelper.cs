@@ -324,11 +324,8 @@ namespace FenleZa.LabEQIP.Desktop.Services
 
         private string GetTempFileName()
         {
-            var tempFileName = Path.GetTempFileName();
-            // Only the name is taken: the empty file the call creates goes.
-            File.Delete(tempFileName);
-            var fileName = string.Format("master_data_{0}", Path.GetFileName(tempFileName));
-            // Gives the temp name an .xlsx extension.
+            var fileName = string.Format("master_data_{0}", Path.ChangeExtension(Path.GetRandomFileName(), ".tmp"));
+            // Gives the random name an .xlsx extension; no file is created.
             return Path.Combine(Path.GetTempPath(), fileName).Replace(".tmp", ".xlsx");
         }
     }

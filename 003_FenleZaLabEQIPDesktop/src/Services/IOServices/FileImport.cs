@@ -193,11 +193,8 @@ namespace FenleZa.LabEQIP.Desktop.Services.IOServices
 
 		private string GetTempFileName()
 		{
-			var tempFileName = Path.GetTempFileName();
-			// Only the name is taken: the empty file the call creates goes.
-			File.Delete(tempFileName);
-			var fileName = string.Format("{0}_{1}", typeof (T).Name, Path.GetFileName(tempFileName));
-			// The temp name ends in ".tmp"; it is changed to ".xlsx" so Excel opens it.
+			var fileName = string.Format("{0}_{1}", typeof (T).Name, Path.ChangeExtension(Path.GetRandomFileName(), ".tmp"));
+			// The random name, which creates no file, ends in ".tmp"; it is changed to ".xlsx" so Excel opens it.
 			return Path.Combine(Path.GetTempPath(), fileName).Replace(".tmp", ".xlsx").Replace("ExportView", "_failed");
 		}
 

@@ -1,7 +1,7 @@
 namespace FenleZa.LabEQIP.Common {
     public static class UniversalConsts {
         /// <summary>
-        /// Ten miles times this gives 16.09344 kilometres.
+        /// Kilometres in one mile.
         /// </summary>
         public const double KmInMile = 1.609344;
         public const int MonthsInYear = 12;
@@ -9,6 +9,6 @@ namespace FenleZa.LabEQIP.Common {
         /// <summary>
         /// This equals pi/180, so multiplying degrees by it gives radians.
         /// </summary>
-        public const double RadToDegrees = 0.017453292519943295;
+        public const double DegreesToRadians = 0.017453292519943295;
     }
 }

@@ -1079,18 +1079,18 @@ namespace FenleZa.LabEQIP.Common {
         /// <summary>
         ///   Looks up a localized string similar to Value must be greater or equal than 1..
         /// </summary>
-        public static string Validation_GraterEqualOne {
+        public static string Validation_GreaterEqualOne {
             get {
-                return ResourceManager.GetString("Validation_GraterEqualOne", resourceCulture);
+                return ResourceManager.GetString("Validation_GreaterEqualOne", resourceCulture);
             }
         }
         
         /// <summary>
         ///   Looks up a localized string similar to Value must be greater or equal than 0..
         /// </summary>
-        public static string Validation_GraterEqualZero {
+        public static string Validation_GreaterEqualZero {
             get {
-                return ResourceManager.GetString("Validation_GraterEqualZero", resourceCulture);
+                return ResourceManager.GetString("Validation_GreaterEqualZero", resourceCulture);
             }
         }
         

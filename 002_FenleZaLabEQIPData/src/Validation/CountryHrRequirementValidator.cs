@@ -16,15 +16,15 @@ namespace FenleZa.LabEQIP.Data.Validation {
             RuleFor(e => e.FacilityLevel).SetValidator(new UniquePropertyValidator<CountryHrRequirement>()).WithMessage(StringResources.Validation_CountryHrRequirementExists);
             // Each staff count must be zero or more. Zero is allowed, meaning no staff of that
             // role is needed, but any negative count is rejected.
-            RuleFor(e => e.PhlebotomistHealthCareAuxiliary).GreaterThanOrEqualTo(0).WithMessage(string.Format(StringResources.Validation_GraterEqualZero, "Phlebotomist Health Care Auxiliary"));
-            RuleFor(e => e.LabAssistant).GreaterThanOrEqualTo(0).WithMessage(string.Format(StringResources.Validation_GraterEqualZero, "Lab Assistant"));
-            RuleFor(e => e.LabTechnician).GreaterThanOrEqualTo(0).WithMessage(string.Format(StringResources.Validation_GraterEqualZero, "Lab Technician"));
-            RuleFor(e => e.LabScientist).GreaterThanOrEqualTo(0).WithMessage(string.Format(StringResources.Validation_GraterEqualZero, "Lab Scientist"));
-            RuleFor(e => e.LabQA).GreaterThanOrEqualTo(0).WithMessage(string.Format(StringResources.Validation_GraterEqualZero, "Lab QA"));
-            RuleFor(e => e.LabSafety).GreaterThanOrEqualTo(0).WithMessage(string.Format(StringResources.Validation_GraterEqualZero, "Lab Safety"));
-            RuleFor(e => e.LabLogisticsManager).GreaterThanOrEqualTo(0).WithMessage(string.Format(StringResources.Validation_GraterEqualZero, "Lab Logistics Manager"));
-            RuleFor(e => e.Pathologist).GreaterThanOrEqualTo(0).WithMessage(string.Format(StringResources.Validation_GraterEqualZero, "Pathologist"));
-            RuleFor(e => e.Consultant).GreaterThanOrEqualTo(0).WithMessage(string.Format(StringResources.Validation_GraterEqualZero, "Consultant"));
+            RuleFor(e => e.PhlebotomistHealthCareAuxiliary).GreaterThanOrEqualTo(0).WithMessage(string.Format(StringResources.Validation_GreaterEqualZero, "Phlebotomist Health Care Auxiliary"));
+            RuleFor(e => e.LabAssistant).GreaterThanOrEqualTo(0).WithMessage(string.Format(StringResources.Validation_GreaterEqualZero, "Lab Assistant"));
+            RuleFor(e => e.LabTechnician).GreaterThanOrEqualTo(0).WithMessage(string.Format(StringResources.Validation_GreaterEqualZero, "Lab Technician"));
+            RuleFor(e => e.LabScientist).GreaterThanOrEqualTo(0).WithMessage(string.Format(StringResources.Validation_GreaterEqualZero, "Lab Scientist"));
+            RuleFor(e => e.LabQA).GreaterThanOrEqualTo(0).WithMessage(string.Format(StringResources.Validation_GreaterEqualZero, "Lab QA"));
+            RuleFor(e => e.LabSafety).GreaterThanOrEqualTo(0).WithMessage(string.Format(StringResources.Validation_GreaterEqualZero, "Lab Safety"));
+            RuleFor(e => e.LabLogisticsManager).GreaterThanOrEqualTo(0).WithMessage(string.Format(StringResources.Validation_GreaterEqualZero, "Lab Logistics Manager"));
+            RuleFor(e => e.Pathologist).GreaterThanOrEqualTo(0).WithMessage(string.Format(StringResources.Validation_GreaterEqualZero, "Pathologist"));
+            RuleFor(e => e.Consultant).GreaterThanOrEqualTo(0).WithMessage(string.Format(StringResources.Validation_GreaterEqualZero, "Consultant"));
         }
         
         

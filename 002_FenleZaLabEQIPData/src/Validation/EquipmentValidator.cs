@@ -15,7 +15,7 @@ namespace FenleZa.LabEQIP.Data.Validation {
             RuleFor(e => e.TestType).SetValidator(new Validation.CustomValidators.UniqueEquipmentValidator()).WithMessage(string.Format(StringResources.Validation_Unique, "Name and Test Type"));
             RuleFor(e => e.TestType).NotEmpty().WithMessage(string.Format(StringResources.Validation_Required, "Test Type"));
             // Zero is accepted, but a negative daily maximum throughput is rejected.
-            RuleFor(e => e.MaxThroughput).GreaterThanOrEqualTo(0).WithMessage(string.Format(StringResources.Validation_GraterEqualZero, "Daily max throughput"));
+            RuleFor(e => e.MaxThroughput).GreaterThanOrEqualTo(0).WithMessage(string.Format(StringResources.Validation_GreaterEqualZero, "Daily max throughput"));
         }
     }
 

@@ -24,9 +24,9 @@ namespace FenleZa.LabEQIP.Data.Validation
 			RuleFor(e => e.Latitude).InclusiveBetween(-90d, 90d).WithMessage(String.Format(StringResources.Validation_Range, "Latitude", -90, 90));
 			RuleFor(e => e.Longitude).InclusiveBetween(-180d, 180d).WithMessage(String.Format(StringResources.Validation_Range, "Longitude", -180, 180));
 			// Zero is allowed for all three patient counts; only negative values are rejected.
-			RuleFor(e => e.PatientsOnTreatment).GreaterThanOrEqualTo(0d).WithMessage(String.Format(StringResources.Validation_GraterEqualZero, "Patients on Treatment"));
-			RuleFor(e => e.PatientsOnPreTreatment).GreaterThanOrEqualTo(0d).WithMessage(String.Format(StringResources.Validation_GraterEqualZero, "Patients on Pre-Treatment"));
-			RuleFor(e => e.PregnantWomen).GreaterThanOrEqualTo(0d).WithMessage(String.Format(StringResources.Validation_GraterEqualZero, "Pregnant Women"));
+			RuleFor(e => e.PatientsOnTreatment).GreaterThanOrEqualTo(0d).WithMessage(String.Format(StringResources.Validation_GreaterEqualZero, "Patients on Treatment"));
+			RuleFor(e => e.PatientsOnPreTreatment).GreaterThanOrEqualTo(0d).WithMessage(String.Format(StringResources.Validation_GreaterEqualZero, "Patients on Pre-Treatment"));
+			RuleFor(e => e.PregnantWomen).GreaterThanOrEqualTo(0d).WithMessage(String.Format(StringResources.Validation_GreaterEqualZero, "Pregnant Women"));
 		}
 	}
 }

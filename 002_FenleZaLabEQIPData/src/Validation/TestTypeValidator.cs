@@ -14,7 +14,7 @@ namespace FenleZa.LabEQIP.Data.Validation
 			// or a supplied in-memory list.
 			RuleFor(e => e.Name).SetValidator(new UniquePropertyValidator<TestType>()).WithMessage(String.Format(StringResources.Validation_Unique, "Name"));
 			// Zero is an accepted threshold; only negatives fail.
-			RuleFor(e => e.PassingThreshold).GreaterThanOrEqualTo(0d).WithMessage(String.Format(StringResources.Validation_GraterEqualZero, "Passing Threshold"));
+			RuleFor(e => e.PassingThreshold).GreaterThanOrEqualTo(0d).WithMessage(String.Format(StringResources.Validation_GreaterEqualZero, "Passing Threshold"));
 		}
 	}
 }

@@ -136,13 +136,13 @@ namespace FenleZa.LabEQIP.Data.Entities.Settings
                     return (Convert.ToDouble(value, CultureInfo.InvariantCulture) >= 1d)
                         ? new ValidationResult(true)
                         : new ValidationResult(false,
-                            String.Format(StringResources.Validation_GraterEqualOne, "Distance Adjustment"));
+                            String.Format(StringResources.Validation_GreaterEqualOne, "Distance Adjustment"));
 
                 case SettingKey.Optimization_DefaultTransportationSpeed:
                     // Strictly positive, since zero speed gives no travel time.
                     return (Convert.ToDouble(value, CultureInfo.InvariantCulture) > 0d)
                         ? new ValidationResult(true)
-                        : new ValidationResult(false, String.Format(StringResources.Validation_GraterEqualZero, "Transportation Speed"));
+                        : new ValidationResult(false, String.Format(StringResources.Validation_GreaterEqualZero, "Transportation Speed"));
 
                 case SettingKey.Optimization_CutOff:
                     // Accepts whatever the TimeSpanConverter can parse and passes its error
@@ -176,7 +176,7 @@ namespace FenleZa.LabEQIP.Data.Entities.Settings
                 case SettingKey.Optimization_EIDPregnantWomenTestCount:
                     return (Convert.ToDouble(value, CultureInfo.InvariantCulture) >= 0d)
                         ? new ValidationResult(true)
-                        : new ValidationResult(false, String.Format(StringResources.Validation_GraterEqualZero, "Number of Tests per Patient / Year"));
+                        : new ValidationResult(false, String.Format(StringResources.Validation_GreaterEqualZero, "Number of Tests per Patient / Year"));
 
                 default:
                     return new ValidationResult(true);

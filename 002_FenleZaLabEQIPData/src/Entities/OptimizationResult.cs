@@ -1,5 +1,6 @@
 using System;
 using FluentValidation.Attributes;
+using FenleZa.LabEQIP.Common;
 using FenleZa.LabEQIP.Data.Entities.Interfaces;
 using FenleZa.LabEQIP.Data.Validation;
 using Vici.CoolStorage;
@@ -75,12 +76,12 @@ namespace FenleZa.LabEQIP.Data.Entities
             get
             {
                 // Distance is stored in kilometres; 8.04672 km reads as 5 miles.
-                return Math.Round(this.Distance / 1.609344, 3);
+                return Math.Round(this.Distance / UniversalConsts.KmInMile, 3);
             }
 
             set
             {
-                Distance = value * 1.609344;
+                Distance = value * UniversalConsts.KmInMile;
             }
         }
         /// <summary>

@@ -1,5 +1,6 @@
 using System;
 using FluentValidation.Attributes;
+using FenleZa.LabEQIP.Common;
 using FenleZa.LabEQIP.Data.Entities.MapLayers;
 using FenleZa.LabEQIP.Data.Validation;
 using Vici.CoolStorage;
@@ -70,12 +71,12 @@ namespace FenleZa.LabEQIP.Data.Entities
             {
                 // 80.4672 km/h reads as 50 mph; the read is rounded to three places, the write is
                 // not.
-                return Math.Round(this.TransportationSpeed / 1.609344, 3);
+                return Math.Round(this.TransportationSpeed / UniversalConsts.KmInMile, 3);
             }
 
             set
             {
-                TransportationSpeed = value * 1.609344;
+                TransportationSpeed = value * UniversalConsts.KmInMile;
             }
         }
 

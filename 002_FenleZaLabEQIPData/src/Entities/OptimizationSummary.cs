@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using FenleZa.LabEQIP.Common;
 using Vici.CoolStorage;
 
 namespace FenleZa.LabEQIP.Data.Entities
@@ -41,14 +42,14 @@ namespace FenleZa.LabEQIP.Data.Entities
             {
                 // Distances are stored in kilometres; dividing by 1.609344 gives miles, rounded to
                 // three places, e.g. 16.09344 km reads as 10 miles.
-                return Math.Round(this.TotalDistance / 1.609344, 3);
+                return Math.Round(this.TotalDistance / UniversalConsts.KmInMile, 3);
             }
 
             set
             {
                 // Writing miles stores kilometres, so a value written then read may differ by the
                 // three-place rounding.
-                TotalDistance = value * 1.609344;
+                TotalDistance = value * UniversalConsts.KmInMile;
             }
         }
 
@@ -56,12 +57,12 @@ namespace FenleZa.LabEQIP.Data.Entities
         {
             get
             {
-                return Math.Round(this.AverageDistance / 1.609344, 3);
+                return Math.Round(this.AverageDistance / UniversalConsts.KmInMile, 3);
             }
 
             set
             {
-                AverageDistance = value * 1.609344;
+                AverageDistance = value * UniversalConsts.KmInMile;
             }
         }
 

@@ -46,7 +46,7 @@ namespace FenleZa.LabEQIP.Desktop.Services
         {
             // Converts monthly capacity and months used into a yearly figure. For example, 20 * 6
             // * 12 = 1440.
-            return equipment.MaxThroughput * monthUsage * 12;
+            return equipment.MaxThroughput * monthUsage * UniversalConsts.MonthsInYear;
         }
 
         public double GetTestSiteTotalMaxThroughput(int monthUsage, Equipment[] equipments)
@@ -94,10 +94,10 @@ namespace FenleZa.LabEQIP.Desktop.Services
         public double GetDistance(double lat1, double lng1, double lat2, double lng2, double circuityFactor)
         {
             // The trigonometric functions take radians.
-            lat1 *= Math.PI / 180; // Convert from degree to radian
-            lat2 *= Math.PI / 180;
-            lng1 *= Math.PI / 180;
-            lng2 *= Math.PI / 180;
+            lat1 *= UniversalConsts.DegreesToRadians; // Convert from degree to radian
+            lat2 *= UniversalConsts.DegreesToRadians;
+            lng1 *= UniversalConsts.DegreesToRadians;
+            lng2 *= UniversalConsts.DegreesToRadians;
 
             // Great-circle central angle computed with atan2
             var cosLat1 = Math.Cos(lat1);
@@ -114,7 +114,7 @@ namespace FenleZa.LabEQIP.Desktop.Services
             var ad = Math.Atan2(y, x);
             // Multiplies by an earth radius of about 6372.795 km and the road circuity factor,
             // then rounds to 3 places.
-            var dist = Math.Round(ad * 6372.795 * circuityFactor, 3);
+            var dist = Math.Round(ad * UniversalConsts.EarthRadius * circuityFactor, 3);
 
             return dist;
         }

@@ -19,8 +19,6 @@ namespace FenleZa.LabEQIP.Desktop.Services
 {
     public class OptimizationService : IOptimizationService
     {
-        private const double MilesToKilometersCoefficient = 1.609344;
-
         private readonly List<Site> _sites;
         private readonly List<Point> _points;
 
@@ -184,7 +182,7 @@ namespace FenleZa.LabEQIP.Desktop.Services
             var speed = settingsManager.Optimization_DefaultTransportationSpeed;
             // Miles mean miles per hour; 50 mph becomes 80.4672 km/h.
             if (settingsManager.Optimization_UnitsOfMeasure == UnitsOfMeasure.Miles)
-                speed = speed * MilesToKilometersCoefficient;
+                speed = speed * UniversalConsts.KmInMile;
 
             return speed;
         }

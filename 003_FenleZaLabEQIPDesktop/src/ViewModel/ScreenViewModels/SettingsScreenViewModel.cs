@@ -88,11 +88,11 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.ScreenViewModels
                 // 1 mile = 1.609344 km, so 60 mph becomes 96.561 km/h after rounding to three
                 // decimals.
                 if (_unitsOfMeasure == UnitsOfMeasure.Miles && value == UnitsOfMeasure.Kilometers)
-                        Optimization_DefaultTransportationSpeed = System.Math.Round(Optimization_DefaultTransportationSpeed*1.609344, 3);
+                        Optimization_DefaultTransportationSpeed = System.Math.Round(Optimization_DefaultTransportationSpeed*UniversalConsts.KmInMile, 3);
                 // Switching back divides by the same factor; with the three-decimal rounding each
                 // way, repeated toggling can drift the speed slightly.
                 if (_unitsOfMeasure == UnitsOfMeasure.Kilometers && value == UnitsOfMeasure.Miles)
-                        Optimization_DefaultTransportationSpeed = System.Math.Round(Optimization_DefaultTransportationSpeed/1.609344, 3);
+                        Optimization_DefaultTransportationSpeed = System.Math.Round(Optimization_DefaultTransportationSpeed/UniversalConsts.KmInMile, 3);
                 // Assign the new unit only after converting, because the checks above compare
                 // against the old unit.
                 _unitsOfMeasure = value;

@@ -51,16 +51,14 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel
             CSList<TEntity> list;
             if (filter != null)
             {
-                var l = CSObject<TEntity, int>.List();
-                list = l.Where(filter);
+                list = CSObject<TEntity, int>.List().Where(filter);
             }
             else
             {
                 list = CSObject<TEntity, int>.List();
             }
 
-            var items = new List<TEntity>(list);
-            return items;
+            return new List<TEntity>(list);
         }
 
         private void TEntity_AnyObjectSaved(TEntity entity, EventArgs args)

@@ -12,11 +12,11 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel
     {
         public event Action FilterCollectionLoaded;
         public event Action<string, string> FilterValueChanged;
-        private readonly Dictionary<string, string> _filers = new Dictionary<string, string>();
+        private readonly Dictionary<string, string> _filters = new Dictionary<string, string>();
 
         public FiltersCollection()
         {
-            _filers = new Dictionary<string, string>();
+            _filters = new Dictionary<string, string>();
         }
 
         public FiltersCollection(Dictionary<string, string> filters)
@@ -30,10 +30,10 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel
         /// </summary>
         public void Initialize(Dictionary<string, string> filters)
         {
-            _filers.Clear();
+            _filters.Clear();
             if (filters != null)
             {
-                filters.ToList().ForEach(d => _filers.Add(d.Key, d.Value));
+                filters.ToList().ForEach(d => _filters.Add(d.Key, d.Value));
             }
             if (FilterCollectionLoaded != null)
             {
@@ -45,16 +45,16 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel
         {
             get
             {
-                if (_filers.ContainsKey(key))
+                if (_filters.ContainsKey(key))
                 {
-                    return _filers[key];
+                    return _filters[key];
                 }
                 return string.Empty;
             }
             // Every set raises FilterValueChanged, even when the value has not changed.
             set
             {
-                _filers[key] = value;
+                _filters[key] = value;
                 if (FilterValueChanged != null)
                 {
                     FilterValueChanged(key, value);

@@ -208,8 +208,8 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel
 
             while (true)
             {
-                var items = CSObject<TEntity>.ReadFirst("Code = @Code", "@Code", original + addition);
-                if (items == null) return original + addition;
+                var existing = CSObject<TEntity>.ReadFirst("Code = @Code", "@Code", original + addition);
+                if (existing == null) return original + addition;
                 counter++;
                 addition = string.Format(" ({0})", counter);
             }
@@ -224,9 +224,9 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel
             {
                 try
                 {
-                    var runResult = model as OptimizationRun;
+                    var run = model as OptimizationRun;
 
-                    if (runResult != null)
+                    if (run != null)
                     {
                         // Map layers only lose their link to the run and are kept. This must
                         // happen before the run row is deleted.
@@ -237,10 +237,10 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel
                                                                                                                                                                    });
                         // Child collections are deleted before the run itself, all inside the same
                         // transaction.
-                        runResult.Results.DeleteAll();
-                        runResult.OptimizationTestSitesInfos.DeleteAll();
-                        runResult.OptimizationSites.DeleteAll();
-                        runResult.OptimizationSummaries.DeleteAll();
+                        run.Results.DeleteAll();
+                        run.OptimizationTestSitesInfos.DeleteAll();
+                        run.OptimizationSites.DeleteAll();
+                        run.OptimizationSummaries.DeleteAll();
                     }
 
                     model.Delete();

@@ -160,7 +160,7 @@ namespace FenleZa.LabEQIP.Desktop.View.Map
 			// colour for new items.
 			result.AddRange(GetOutputReportLinks(networkLayer.Linkages, compareResult.CommonLinkages, compareResult.NewLinkColor, networkLayer.Color, networkLayer.LineThickness));
 			result.AddRange(GetOutputReportMarkers(networkLayer.Sites, compareResult.CommonSites, compareResult.NewSiteColor, networkLayer.Color, networkLayer.SiteMarker, networkLayer.MarkerSize));
-			result.AddRange(GetOutputReportMarkers(networkLayer.TestSites, compareResult.CommonTestSitesSites, compareResult.NewTestSiteColor, networkLayer.Color, networkLayer.SiteMarker, networkLayer.MarkerSize));
+			result.AddRange(GetOutputReportMarkers(networkLayer.TestSites, compareResult.CommonTestSites, compareResult.NewTestSiteColor, networkLayer.Color, networkLayer.SiteMarker, networkLayer.MarkerSize));
 			result.AddRange(GetOutputReportMarkers(networkLayer.UnassignedSites, compareResult.CommonUnassignedSites, compareResult.NewUnassignedSiteColor, networkLayer.Color, networkLayer.SiteMarker, networkLayer.MarkerSize));
 			return result;
 		}

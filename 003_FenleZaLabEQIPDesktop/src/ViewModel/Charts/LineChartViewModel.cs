@@ -7,8 +7,8 @@ using GalaSoft.MvvmLight.Command;
 namespace FenleZa.LabEQIP.Desktop.ViewModel.Charts
 {
     /// <summary>
-    /// Base for category-axis line charts: keeps the X range one slot wider than the label list on
-    /// each side, so for 3 labels the axis spans -1..4.
+    /// Base for category-axis line charts: keeps the X range one slot before the first label and
+    /// two after the last, so for 3 labels the axis spans -1..4.
     /// </summary>
     public abstract class LineChartViewModel : ViewModelBase
     {
@@ -34,7 +34,7 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.Charts
         protected void ReloadRanges()
         {
             var oldMaximumX = AbsoluteMaximumX;
-            // Two slots more than the label count, so the last label at index Count-1 is not drawn
+            // One slot more than the label count, so the last label at index Count-1 is not drawn
             // on the axis edge.
             AbsoluteMaximumX = Labels.Count + 1;
             // Raised before the maximum unless the old maximum lay below -1, so at no point does

@@ -38,8 +38,8 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.EntityViewModels
         }
 
         /// <summary>
-        /// The per-month capacity. Yearly capacity is MaxThroughput * monthUsage * 12, so 50 at 10
-        /// months gives 6000.
+        /// The daily capacity. Yearly capacity is MaxThroughput * monthUsage * 12, so 50 at 10
+        /// testing days a month gives 6000.
         /// </summary>
         public double MaxThroughput
         {

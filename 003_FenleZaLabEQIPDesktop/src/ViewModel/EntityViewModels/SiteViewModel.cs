@@ -10,7 +10,7 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.EntityViewModels
     public class SiteViewModel : EntityViewModelBase<Site>
     {
         /// <summary>
-        /// Chains with a null model, so the properties throw until the base supplies one.
+        /// Chains with a null model, so the base creates a new unsaved Site.
         /// </summary>
         public SiteViewModel() : this(null) { }
 

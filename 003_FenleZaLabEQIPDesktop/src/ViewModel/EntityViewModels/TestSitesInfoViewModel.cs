@@ -61,7 +61,7 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.EntityViewModels
 
 
         /// <summary>
-        /// Months per year the equipment runs. Calculations multiplies this by MaxThroughput and
+        /// Testing days per month. Calculations multiplies this by MaxThroughput and
         /// 12, so 0 gives zero capacity and the utilization comes out as 0.
         /// </summary>
         public int MonthUsage

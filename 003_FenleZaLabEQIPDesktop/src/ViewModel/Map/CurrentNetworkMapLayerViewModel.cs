@@ -92,7 +92,7 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.Map
 
         }
 
-        #region ILayerViewModel Members
+        #region IMapLayer Members
 
         public bool IsEnabled
         {

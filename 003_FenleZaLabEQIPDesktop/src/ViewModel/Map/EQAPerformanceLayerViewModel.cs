@@ -42,7 +42,7 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.Map
         /// Layer and TestType are set on Model right after.
         /// </summary>
         public EQAPerformanceLayerViewModel()
-            : this((EQAPerformanceMapLayer)null)
+            : this(null)
         {
             Layer = CSObject<MapLayer>.New();
             // Setting TestType raises PropertyChanged, which saves the model and reloads the site

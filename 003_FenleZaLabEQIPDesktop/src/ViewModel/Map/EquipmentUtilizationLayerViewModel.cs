@@ -34,7 +34,7 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.Map
         }
 
         public EquipmentUtilizationLayerViewModel()
-            : this((EquipmentUtilizationMapLayer)null)
+            : this(null)
         {
             Layer = CSObject<MapLayer>.New();
             // The choices come from the data provider's test types with patients; at least one is

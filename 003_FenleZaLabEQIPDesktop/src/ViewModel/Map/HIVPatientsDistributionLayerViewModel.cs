@@ -31,7 +31,7 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.Map
         }
 
         public HIVPatientsDistributionLayerViewModel()
-            : this((HIVPatientsDistributionMapLayer)null)
+            : this(null)
         {
             // The layer record must exist before MarkerColor and PatientsType are set, because
             // each setter triggers a save through the handler.
@@ -106,7 +106,7 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.Map
         /// </summary>
         public SolidColorBrush MarkerColor
         {
-            get { return (!String.IsNullOrWhiteSpace(Model.MarkerColor)) ? MarkerColors.FirstOrDefault(c => c.ToString() == Model.MarkerColor.ToString()) : null; }
+            get { return !String.IsNullOrWhiteSpace(Model.MarkerColor) ? MarkerColors.FirstOrDefault(c => c.ToString() == Model.MarkerColor) : null; }
             set
             {
                 // A null brush is stored as an empty string, which the getter reads back as null.

@@ -111,12 +111,12 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.Map {
             // A palette brush counts as used when its ToString() text, such as "#FFFFFFFF" for
             // White, matches a stored colour exactly; a colour saved in another text form is not
             // matched, so its brush stays a candidate.
-            var colorsNotReallyUsed = MarkerColors.Where(c1 => existingColors.All(c2 => c1.ToString() != c2)).ToList();
+            var unusedColors = MarkerColors.Where(c1 => existingColors.All(c2 => c1.ToString() != c2)).ToList();
 
             // When every palette colour is already taken, a random palette colour is returned
             // anyway, so the result can repeat an existing layer's colour; the palette is never
             // empty, so Next always has a range.
-            return colorsNotReallyUsed.Any() ? colorsNotReallyUsed[_random.Next(colorsNotReallyUsed.Count)] : MarkerColors[_random.Next(MarkerColors.Count)];
+            return unusedColors.Any() ? unusedColors[_random.Next(unusedColors.Count)] : MarkerColors[_random.Next(MarkerColors.Count)];
         }
 
         public List<LegendItem<T>> GetLegendItems<T>() where T : struct, IConvertible {

@@ -110,26 +110,24 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.Map
 				// A linkage with no SiteId never matches, because HasValue is false even when the
 				// default 0 equals the id.
 				IEnumerable<OptimizationResult> siteLinkages = Linkages
-					.Where(l => { var i = l.SiteId; return i.GetValueOrDefault() == siteModel.Id ? i.HasValue : false; }).Cast<OptimizationResult>();
+					.Where(l => l.SiteId == siteModel.Id).Cast<OptimizationResult>();
 
 				if (!siteLinkages.Any()) return metadata;
 
-				// This list holds the linkages that have no test site. They are reported under the
-				// unassigned key.
-				List<OptimizationResult> assigned = siteLinkages.Where(l => l.TestSite == null).ToList();
+				List<OptimizationResult> unassignedLinkages = siteLinkages.Where(l => l.TestSite == null).ToList();
 
-				if (assigned.Any())
+				if (unassignedLinkages.Any())
 				{
-					metadata.Add("Unassigned per TestTypes", string.Join(", ", assigned.Select(l => l.TestType)));
+					metadata.Add("Unassigned per TestTypes", string.Join(", ", unassignedLinkages.Select(l => l.TestType)));
 				}
 
-				List<OptimizationResult> siteUnassignedLinkages = siteLinkages.Where(l => l.TestSite != null).ToList();
+				List<OptimizationResult> assignedLinkages = siteLinkages.Where(l => l.TestSite != null).ToList();
 
-				if (siteUnassignedLinkages.Any())
+				if (assignedLinkages.Any())
 				{
-					foreach (OptimizationResult siteLinkage in siteUnassignedLinkages)
+					foreach (OptimizationResult siteLinkage in assignedLinkages)
 					{
-						ISite resultTestSite = _allSites.FirstOrDefault(s => { int i = s.Id; var i1 = siteLinkage.TestSiteId; return i == i1.GetValueOrDefault() ? i1.HasValue : false; });
+						ISite resultTestSite = _allSites.FirstOrDefault(s => s.Id == siteLinkage.TestSiteId);
 
 						// The key is one per test type, so the indexer lets a second linkage with
 						// the same test type overwrite the entry instead of throwing. A test site
@@ -161,14 +159,14 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.Map
 
 			// These are sites whose linkage points back to themselves or has no test site.
 			// SiteId.Value throws if a linkage has no SiteId.
-			List<int> negativeSiteIds = Linkages
+			List<int> excludedSiteIds = Linkages
 				.Where(l => l.SiteId == l.TestSiteId || !l.TestSiteId.HasValue)
 				.Select(l => l.SiteId.Value)
 				.ToList();
 
 			// Sites in the list above are left out. When the list is empty, All returns true, so
 			// every cached site is shown.
-			Sites = _allSites.Where(s => negativeSiteIds.All(id => id != s.Id)).ToList();
+			Sites = _allSites.Where(s => excludedSiteIds.All(id => id != s.Id)).ToList();
 			RaisePropertyChanged(() => Sites);
 		}
 
@@ -205,7 +203,7 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.Map
 				// The stored colour is matched against the palette by its string form. A colour
 				// not in the palette reads back as null.
 				return !string.IsNullOrWhiteSpace(Model.MarkerColor)
-					? MarkerColors.FirstOrDefault(c => c.ToString() == Model.MarkerColor.ToString())
+					? MarkerColors.FirstOrDefault(c => c.ToString() == Model.MarkerColor)
 					: null;
 			}
 			set

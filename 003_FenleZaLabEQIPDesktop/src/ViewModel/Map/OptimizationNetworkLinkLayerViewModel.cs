@@ -173,7 +173,7 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.Map
         {
             // Same string round trip as the marker color: the value is resolved against
             // MarkerColors, with null when absent.
-            get { return !String.IsNullOrWhiteSpace(Model.LineColor) ? MarkerColors.FirstOrDefault(c => c.ToString() == Model.LineColor.ToString()) : null; }
+            get { return !String.IsNullOrWhiteSpace(Model.LineColor) ? MarkerColors.FirstOrDefault(c => c.ToString() == Model.LineColor) : null; }
             set
             {
                 Model.LineColor = value == null ? string.Empty : value.ToString();

@@ -226,7 +226,7 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.Map
         {
             get
             {
-                return _masterDataCache.GetWithEmptyFor<OptimizationRun>(); ;
+                return _masterDataCache.GetWithEmptyFor<OptimizationRun>();
             }
         }
 

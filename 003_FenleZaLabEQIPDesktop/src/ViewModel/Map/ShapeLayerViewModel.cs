@@ -41,7 +41,7 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.Map
             BrowseCommand = new RelayCommand(BrowseCommandHandler);
             PropertyChanged += ModelUpdatedEventHandler;
             Shapes = new ObservableCollection<FigureShape>();
-            LoadRelatedEntites();
+            LoadRelatedEntities();
         }
 
         public ShapeLayerViewModel() : this(null)
@@ -148,10 +148,9 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.Map
         {
             get
             {
-                var model = !string.IsNullOrWhiteSpace(Model.LineColor);
                 // Line and fill colours are looked up in the marker colour list, so only colours
                 // from that list can be shown again.
-                return model ? MarkerColors.FirstOrDefault(c => c.ToString() == (Model.LineColor.ToString())) : null;
+                return !string.IsNullOrWhiteSpace(Model.LineColor) ? MarkerColors.FirstOrDefault(c => c.ToString() == Model.LineColor) : null;
             }
             set
             {
@@ -164,8 +163,7 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.Map
         {
             get
             {
-                var model = !string.IsNullOrWhiteSpace(Model.FillColor);
-                return model ? MarkerColors.FirstOrDefault(c => c.ToString() == (Model.FillColor.ToString())) : null;
+                return !string.IsNullOrWhiteSpace(Model.FillColor) ? MarkerColors.FirstOrDefault(c => c.ToString() == Model.FillColor) : null;
             }
             set
             {
@@ -241,10 +239,10 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.Map
             if (result != true) return;
 
             ShapeFilePath = openFileDialog.FileName;
-            LoadRelatedEntites();
+            LoadRelatedEntities();
         }
 
-        public void LoadRelatedEntites()
+        public void LoadRelatedEntities()
         {
             try
             {

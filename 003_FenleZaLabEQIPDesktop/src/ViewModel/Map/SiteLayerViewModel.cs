@@ -192,8 +192,7 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.Map
             {
                 // Only a stored text that matches one of the provider's colours exactly comes back
                 // as a brush. Any other text gives null.
-                var model = !string.IsNullOrWhiteSpace(Model.MarkerColor);
-                return model ? MarkerColors.FirstOrDefault(c => c.ToString() == (Model.MarkerColor.ToString())) : null;
+                return !string.IsNullOrWhiteSpace(Model.MarkerColor) ? MarkerColors.FirstOrDefault(c => c.ToString() == Model.MarkerColor) : null;
             }
             set
             {

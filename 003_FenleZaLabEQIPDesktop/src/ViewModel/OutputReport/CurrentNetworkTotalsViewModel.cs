@@ -100,11 +100,11 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.OutputReport {
 
       // Utilization is load over capacity across all test sites, e.g. loads 30 and 10 over
       // capacities 50 and 50 give 40%, not the mean of per-site percentages.
-      double totalLoadUtilization = displayData.Select(ts => ts.TotalMaxThroughput).DefaultIfEmpty().Sum();
-      if (totalLoadUtilization.Equals(0))
+      double totalMaxThroughput = displayData.Select(ts => ts.TotalMaxThroughput).DefaultIfEmpty().Sum();
+      if (totalMaxThroughput.Equals(0))
         TotalUtilization = 0;
       else
-        TotalUtilization = displayData.Select(ts => ts.CurrentLoad).DefaultIfEmpty().Sum() / totalLoadUtilization * 100.0;
+        TotalUtilization = displayData.Select(ts => ts.CurrentLoad).DefaultIfEmpty().Sum() / totalMaxThroughput * 100.0;
 
       // DefaultIfEmpty makes an empty set average to 0 instead of throwing.
       AverageUtilization = displayData.Select(ts => ts.Utilization).DefaultIfEmpty().Average();

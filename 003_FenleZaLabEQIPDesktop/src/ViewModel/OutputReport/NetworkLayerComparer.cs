@@ -10,14 +10,12 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.OutputReport {
   /// </summary>
   public static class NetworkLayerComparer {
     public static NetworkLayerCompareResult Compare(IOutputReportMapLayer layer1, IOutputReportMapLayer layer2) {
-      NetworkLayerCompareResult result = new NetworkLayerCompareResult {
+      return new NetworkLayerCompareResult {
         CommonLinkages = Compare(layer1.Linkages, layer2.Linkages),
         CommonSites = Compare(layer1.Sites, layer2.Sites),
-        CommonTestSitesSites = Compare(layer1.TestSites, layer2.TestSites),
+        CommonTestSites = Compare(layer1.TestSites, layer2.TestSites),
         CommonUnassignedSites = Compare(layer1.UnassignedSites, layer2.UnassignedSites)
       };
-
-      return result;
     }
 
     /// <summary>
@@ -26,19 +24,17 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.OutputReport {
     /// SiteLinkageComparer.
     /// </summary>
     public static IList<ISiteLinkage> Compare(IList<ISiteLinkage> linkages1, IList<ISiteLinkage> linkages2) {
-      List<ISiteLinkage> result = linkages1.Where(l1 => linkages2.FirstOrDefault(l2 => l2.Site.Code == l1.Site.Code && l2.TestSite?.Code == l1.TestSite?.Code) != null)
-                                                   .Distinct(new SiteLinkageComparer())
-                                                   .ToList();
-      return result;
+      return linkages1.Where(l1 => linkages2.FirstOrDefault(l2 => l2.Site.Code == l1.Site.Code && l2.TestSite?.Code == l1.TestSite?.Code) != null)
+                      .Distinct(new SiteLinkageComparer())
+                      .ToList();
     }
 
     /// <summary>
     /// Duplicates in the first list are kept, because this overload has no Distinct step.
     /// </summary>
     public static IList<ISite> Compare(IList<ISite> sites1, IList<ISite> sites2) {
-      List<ISite> result = sites1.Where(s1 => sites2.FirstOrDefault(s2 => s2.Code == s1.Code) != null)
-                                 .ToList();
-      return result;
+      return sites1.Where(s1 => sites2.FirstOrDefault(s2 => s2.Code == s1.Code) != null)
+                   .ToList();
     }
   }
 
@@ -49,7 +45,7 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.OutputReport {
     public NetworkLayerCompareResult() {
       CommonLinkages = new List<ISiteLinkage>();
       CommonSites = new List<ISite>();
-      CommonTestSitesSites = new List<ISite>();
+      CommonTestSites = new List<ISite>();
       CommonUnassignedSites = new List<ISite>();
     }
 
@@ -59,7 +55,7 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.OutputReport {
     public IList<ISite> CommonSites { get; set; }
     public System.Windows.Media.Brush NewSiteColor => System.Windows.Media.Brushes.LightPink;
 
-    public IList<ISite> CommonTestSitesSites { get; set; }
+    public IList<ISite> CommonTestSites { get; set; }
     public System.Windows.Media.Brush NewTestSiteColor => System.Windows.Media.Brushes.Red;
 
     public IList<ISite> CommonUnassignedSites { get; set; }

@@ -22,21 +22,21 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.OutputReport {
     }
 
     protected override void LoadRelatedEntities() {
-      List<ReferralLinkage> filteredResults = _referralLinkages
+      List<ReferralLinkage> filteredLinkages = _referralLinkages
                                                   .Where(o => TestType == null || o.TestType.Equals(TestType))
                                                   .ToList();
 
       // With no test type, no test sites are shown, even though the linkages are not filtered.
       List<TestSitesInfo> testSitesInfos = TestType != null ? TestType.TestSitesInfos.ToList() : new List<TestSitesInfo>();
 
-      Linkages = filteredResults.Distinct(new SiteLinkageComparer()).ToList();
+      Linkages = filteredLinkages.Distinct(new SiteLinkageComparer()).ToList();
       // Linkages whose site is its own test site, or that have no test site, do not add a
       // referring site.
-      Sites = filteredResults.Where(o => !o.Site.Equals(o.TestSite)).Where(o => o.TestSite != null).Select<ReferralLinkage, ISite>(o => o.Site).Distinct().ToList();
+      Sites = filteredLinkages.Where(o => !o.Site.Equals(o.TestSite)).Where(o => o.TestSite != null).Select<ReferralLinkage, ISite>(o => o.Site).Distinct().ToList();
       TestSites = testSitesInfos.Select<TestSitesInfo, ISite>(t => t.Site).Distinct().ToList();
       // A site is unassigned only when it is neither end of a filtered linkage and not a test site
       // of the chosen type.
-      UnassignedSites = _sites.Where(s => filteredResults.FirstOrDefault(l => l.Site.Equals(s) || s.Equals(l.TestSite)) == null && 
+      UnassignedSites = _sites.Where(s => filteredLinkages.FirstOrDefault(l => l.Site.Equals(s) || s.Equals(l.TestSite)) == null && 
         testSitesInfos.FirstOrDefault(t => t.Site.Equals(s)) == null).Distinct().Select<Site, ISite>(s => s).ToList();
 
       RaisePropertyChanged(() => Linkages       );

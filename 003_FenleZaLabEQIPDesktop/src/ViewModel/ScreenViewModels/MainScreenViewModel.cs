@@ -301,7 +301,7 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.ScreenViewModels
         {
             get
             {
-                var sections = new TableNavigatorItemViewModel()
+                return new TableNavigatorItemViewModel()
                 {
                     Name = "MASTER DATA",
                     Children = new ObservableCollection<TableNavigatorItemViewModel>()
@@ -362,8 +362,6 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.ScreenViewModels
                                 }, 
                        }
                 };
-
-                return sections;
             }
         }
 
@@ -371,7 +369,7 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.ScreenViewModels
         {
             get
             {
-                var sections = new TableNavigatorItemViewModel()
+                return new TableNavigatorItemViewModel()
                 {
                     Name = "TEST DATA",
                     Children = new ConvertingObservableCollection<TestType, TableNavigatorItemViewModel>(
@@ -384,8 +382,6 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.ScreenViewModels
                                 TitleBrush = new SolidColorBrush(Colors.Magenta)
                             })
                 };
-
-                return sections;
             }
         }
 
@@ -393,7 +389,7 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.ScreenViewModels
         {
             get
             {
-                var sections = new TableNavigatorItemViewModel()
+                return new TableNavigatorItemViewModel()
                 {
                     Name = "OUTPUT DATA",
                     Children = new ObservableCollection<TableNavigatorItemViewModel>()
@@ -424,8 +420,6 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.ScreenViewModels
                                 },
                        }
                 };
-
-                return sections;
             }
         }
         #endregion
@@ -449,8 +443,8 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.ScreenViewModels
         {
             // Import is destructive enough to need explicit consent, so anything other than Yes,
             // including closing the box, cancels before any file is chosen.
-            string msg1 = String.Format("{0}\n{1}\n{2}", StringResources.Warning, StringResources.Import_TestDataConfirmation, StringResources.Import_Question);
-            MessageBoxResult result = MessageBox.Show(UIHelper.GetActiveWindow(), msg1, StringResources.Import_Title, MessageBoxButton.YesNo, MessageBoxImage.Exclamation);
+            string message = String.Format("{0}\n{1}\n{2}", StringResources.Warning, StringResources.Import_TestDataConfirmation, StringResources.Import_Question);
+            MessageBoxResult result = MessageBox.Show(UIHelper.GetActiveWindow(), message, StringResources.Import_Title, MessageBoxButton.YesNo, MessageBoxImage.Exclamation);
             if (result != MessageBoxResult.Yes)
                 return;
 
@@ -476,13 +470,13 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.ScreenViewModels
 
         private void DatabaseExcelExportCommandHandler()
         {
-            var ofd = new SaveFileDialog() { Filter = StringResources.ExcelFileFilter };
-            var result = ofd.ShowDialog();
+            var saveFileDialog = new SaveFileDialog() { Filter = StringResources.ExcelFileFilter };
+            var result = saveFileDialog.ShowDialog();
             if (result != true) return;
 
             // The chosen export path is remembered so a later import can offer to reuse the same
             // workbook.
-            _exportFilePath = ofd.FileName;
+            _exportFilePath = saveFileDialog.FileName;
 
             // The workbook is opened only when the export reports success.
             if (_dbHelper.ExcelExport(_exportFilePath))

@@ -240,14 +240,14 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.ScreenViewModels
         private bool CanMove(int index1, int index2)
         {
             var movedLayer = MapLayers[index1];
-            var insteadLayer = MapLayers[index2];
+            var targetLayer = MapLayers[index2];
 
-            if (insteadLayer is IShapeLayer && !(movedLayer is IShapeLayer) && index1 < index2)
+            if (targetLayer is IShapeLayer && !(movedLayer is IShapeLayer) && index1 < index2)
             {
                 return false;
             }
 
-            if (movedLayer is IShapeLayer && !(insteadLayer is IShapeLayer) && index2 < index1)
+            if (movedLayer is IShapeLayer && !(targetLayer is IShapeLayer) && index2 < index1)
             {
                 return false;
             }

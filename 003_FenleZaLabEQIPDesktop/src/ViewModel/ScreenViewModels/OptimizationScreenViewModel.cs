@@ -224,7 +224,7 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.ScreenViewModels
 								StringResources.Optimization);
 			}
 
-			// And closes it.
+			// Closes the dialog.
 			var activeWindow = UIHelper.GetActiveWindow();
 			if (activeWindow != null)
 				activeWindow.Close();

@@ -18,7 +18,7 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.ScreenViewModels
 	public class OutputReportScreenViewModel : ScreenViewModelBase, IOutputReport
 	{
 		private readonly IOutputReportService _outputReportService;
-		private readonly IMasterDataCache _masetrDataCache;
+		private readonly IMasterDataCache _masterDataCache;
 
 		private readonly OutputReportCurrentNetworkMapLayerViewModel _currentNetworkMapLayer;
 		private readonly OutputReportOptimizationNetworkMapLayerViewModel _optimizationNetworkMapLayer1;
@@ -32,14 +32,14 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.ScreenViewModels
 		public OutputReportScreenViewModel()
 		{
 			_outputReportService = SimpleIoc.Default.GetInstance<IOutputReportService>();
-			_masetrDataCache = SimpleIoc.Default.GetInstance<IMasterDataCache>();
+			_masterDataCache = SimpleIoc.Default.GetInstance<IMasterDataCache>();
 
 			Title = Common.StringResources.Screen_OutputReport;
 
 			// The "All" entry carries a null TestType; null means no test type filter throughout
 			// this screen.
 			TestTypes = new List<Tuple<string, TestType>> {new Tuple<string, TestType>("All", null)};
-			foreach (var testType in _masetrDataCache.GetFor<TestType>())
+			foreach (var testType in _masterDataCache.GetFor<TestType>())
 			{
 				TestTypes.Add(new Tuple<string, TestType>(testType.Name, testType));
 			}
@@ -99,7 +99,7 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.ScreenViewModels
 				_optimizationNetworkMapLayer1.TestType = _selectedTestType;
 				// The casts assume every non-current network is an
 				// OptimizationNetworkTotalsViewModel, which ReloadNetworks guarantees.
-				_optimizationNetworkMapLayer1.OptimizationRun = ((OptimizationNetworkTotalsViewModel)(object)_selectedNetwork1).Model;
+				_optimizationNetworkMapLayer1.OptimizationRun = ((OptimizationNetworkTotalsViewModel)_selectedNetwork1).Model;
 
 				NetworkLayer1 = _optimizationNetworkMapLayer1;
 			}
@@ -134,7 +134,7 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.ScreenViewModels
 			else
 			{
 				_optimizationNetworkMapLayer2.TestType = _selectedTestType;
-				_optimizationNetworkMapLayer2.OptimizationRun = ((OptimizationNetworkTotalsViewModel)(object)_selectedNetwork2).Model;
+				_optimizationNetworkMapLayer2.OptimizationRun = ((OptimizationNetworkTotalsViewModel)_selectedNetwork2).Model;
 
 				NetworkLayer2 = _optimizationNetworkMapLayer2;
 			}
@@ -176,7 +176,7 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.ScreenViewModels
 
 			// Without a test type filter every run is listed. With one, only runs that have a
 			// summary for that type name are listed.
-			Networks.AddRange(_masetrDataCache
+			Networks.AddRange(_masterDataCache
 				.GetFor<OptimizationRun>()
 				.Where(r => _selectedTestType == null || r.OptimizationSummaries.Any(s => s.TestType == _selectedTestType.Name))
 				.Select(r => new OptimizationNetworkTotalsViewModel(r)));

@@ -106,8 +106,7 @@ namespace FenleZa.LabEQIP.Desktop.ViewModel.Charts.BarCharts
             {
                 // The empty entry always stays in the list, and an empty level shows sites of
                 // every level.
-                var sites = _masterDataCache.GetWithEmptyFor<Site>().Where(s => string.IsNullOrEmpty(s.Name) || IsEmptyFacilityLevelSelected || (s.FacilityLevel).Equals(SelectedFacilityLevel));
-                return sites;
+                return _masterDataCache.GetWithEmptyFor<Site>().Where(s => string.IsNullOrEmpty(s.Name) || IsEmptyFacilityLevelSelected || s.FacilityLevel.Equals(SelectedFacilityLevel));
             }
         }
 

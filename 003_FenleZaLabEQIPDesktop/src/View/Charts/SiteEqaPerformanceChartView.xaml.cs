@@ -23,9 +23,9 @@ namespace FenleZa.LabEQIP.Desktop.View.Charts
 
 		private void ClearAllFilters(object sender, RoutedEventArgs e)
 		{
-			var comboBoxs = UIHelper.FindChildren<ComboBox>(this);
+			var comboBoxes = UIHelper.FindChildren<ComboBox>(this);
 
-			foreach (ComboBox comboBox in comboBoxs)
+			foreach (ComboBox comboBox in comboBoxes)
 				comboBox.SelectedIndex = 0;
 		}
 	}

@@ -161,13 +161,13 @@ namespace FenleZa.LabEQIP.Desktop.View.Controls
 	public class PieChartControl : PlotView
 	{
 		public static readonly DependencyProperty ScoresFailedProperty =
-			DependencyProperty.Register( "ScoresFailed", typeof(int), typeof(PieChartControl), new FrameworkPropertyMetadata(0, MyIntProperty_Changed));
+			DependencyProperty.Register( "ScoresFailed", typeof(int), typeof(PieChartControl), new FrameworkPropertyMetadata(0, ScoresProperty_Changed));
 
 		public static readonly DependencyProperty ScoresPassedProperty =
-			DependencyProperty.Register( "ScoresPassed", typeof(int), typeof(PieChartControl), new FrameworkPropertyMetadata(0, MyIntProperty_Changed));
+			DependencyProperty.Register( "ScoresPassed", typeof(int), typeof(PieChartControl), new FrameworkPropertyMetadata(0, ScoresProperty_Changed));
 
 		public static readonly DependencyProperty ScoresNotAvailableProperty =
-			DependencyProperty.Register( "ScoresNotAvailable", typeof(int), typeof(PieChartControl), new FrameworkPropertyMetadata(0, MyIntProperty_Changed));
+			DependencyProperty.Register( "ScoresNotAvailable", typeof(int), typeof(PieChartControl), new FrameworkPropertyMetadata(0, ScoresProperty_Changed));
 
 		public int ScoresFailed
 		{
@@ -196,7 +196,7 @@ namespace FenleZa.LabEQIP.Desktop.View.Controls
 		/// All three score properties share this callback. Any change rebuilds the whole series
 		/// from the current values of all three.
 		/// </summary>
-		private static void MyIntProperty_Changed( object sender, DependencyPropertyChangedEventArgs e )
+		private static void ScoresProperty_Changed( object sender, DependencyPropertyChangedEventArgs e )
 		{
 			PieChartControl control = sender as PieChartControl;
 			if ( control == null )

@@ -34,13 +34,12 @@ namespace FenleZa.LabEQIP.Desktop.View.Map
 
         public GMapMarker GetHIVPatientsDistributionReportMarker(SolidColorBrush baseColor, HIVPatientReportSiteMarkerInfo site)
         {
-            var marker = new GMapMarker(new PointLatLng(site.Latitude, site.Longitude))
+            return new GMapMarker(new PointLatLng(site.Latitude, site.Longitude))
             {
                 Shape = new Marker(GeometryPath, site.Size, GetGradientColor(baseColor, site.RelativeSize), site.Name, false, 
                     new Dictionary<string, string> { { "Name", site.Name }, { "Patients", site.Patients.ToString() } }, null),
                 ZIndex = site.ZIndex
             };
-             return marker;
         }
 
 
@@ -52,8 +51,8 @@ namespace FenleZa.LabEQIP.Desktop.View.Map
         {
             // A relative size above 2 makes the multiplier negative, and the byte casts then give
             // wrong colours.
-            var multiplicator = 1 - relativeSize*0.5;
-            return new SolidColorBrush(Color.FromRgb((byte)(baseBrush.Color.R *multiplicator), (byte)(baseBrush.Color.G * multiplicator), (byte)(baseBrush.Color.B * multiplicator)));
+            var multiplier = 1 - relativeSize*0.5;
+            return new SolidColorBrush(Color.FromRgb((byte)(baseBrush.Color.R *multiplier), (byte)(baseBrush.Color.G * multiplier), (byte)(baseBrush.Color.B * multiplier)));
         }
 
         public GMapMarker GetEquipmentUtilizationReportMarker(EquipmentUtilizationReportSiteMarkerInfo site)

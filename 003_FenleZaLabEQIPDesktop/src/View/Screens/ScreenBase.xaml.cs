@@ -40,8 +40,8 @@ namespace FenleZa.LabEQIP.Desktop.View.Screens
         {
             get
             {
-                var currentWindowHandle = SimpleIoc.Default.GetInstance<IThumbnailService>();
-                return BitmapFrame.Create(currentWindowHandle.GetScreenshot(this));
+                var thumbnailService = SimpleIoc.Default.GetInstance<IThumbnailService>();
+                return BitmapFrame.Create(thumbnailService.GetScreenshot(this));
             }
         }
         

@@ -26,9 +26,9 @@ namespace FenleZa.LabEQIP.Desktop.View.Charts.BarCharts
 			// combo box raises its XAML-wired handler.
 			DateTo.SelectedDate = DateTime.Today.Date;
 			DateFrom.SelectedDate = DateTime.Today.AddDays(-30).Date;
-			var comboBoxs = UIHelper.FindChildren<ComboBox>(this);
+			var comboBoxes = UIHelper.FindChildren<ComboBox>(this);
 
-			foreach (ComboBox comboBox in comboBoxs)
+			foreach (ComboBox comboBox in comboBoxes)
 				comboBox.SelectedIndex = 0;
 		}
 	}

@@ -57,8 +57,8 @@ namespace FenleZa.LabEQIP.Desktop.View.Controls.MapSync
         }
 
         /// <summary>
-        /// Each layer is added without redrawing, and the map is redrawn once at the end. Ten
-        /// layers cost one title pass and one re-centre instead of ten.
+        /// Site layers are added without redrawing, and the map is redrawn once at the end; network
+        /// and report layers still redraw as they are added.
         /// </summary>
         public void AddRange(IEnumerable<IMapLayer> mapLayers)
         {
@@ -610,9 +610,7 @@ namespace FenleZa.LabEQIP.Desktop.View.Controls.MapSync
             Add(networkLayer.UnassignedSiteLayer, false);
             Add(networkLayer.SiteLayer, false);
             Add(networkLayer.TestSiteLayer, false);
-            // The cast sends the link layer through the general dispatcher, the same path AddRange
-            // uses.
-            Add((IMapLayer)networkLayer.LinkLayer, false);
+            Add(networkLayer.LinkLayer, false);
             if (doInvalidateMap)
                 InvalidateMap();
         }
@@ -651,11 +649,11 @@ namespace FenleZa.LabEQIP.Desktop.View.Controls.MapSync
                 InvalidateMap();
         }
 
-        public void Remove(IHIVPatientsDistributionLayer siteLayer)
+        public void Remove(IHIVPatientsDistributionLayer hivDistributionLayer)
         {
-            siteLayer.PropertyChanged -= HIVPatientsDistributionLayerPropertyChanged;
+            hivDistributionLayer.PropertyChanged -= HIVPatientsDistributionLayerPropertyChanged;
 
-            var layer = _gMapHIVPatientsDistributionLayers.Find(s => s.HIVPatientsDistributionLayer.Equals(siteLayer));
+            var layer = _gMapHIVPatientsDistributionLayers.Find(s => s.HIVPatientsDistributionLayer.Equals(hivDistributionLayer));
             foreach (var marker in layer.Markers)
                 _markers.Remove(marker.Marker);
 
@@ -664,22 +662,22 @@ namespace FenleZa.LabEQIP.Desktop.View.Controls.MapSync
             InvalidateMap();
         }
 
-        private void AddMarkerForSite(GMapHIVPatientsDistributionLayer gMapSiteLayer, HIVPatientReportSiteMarkerInfo site)
+        private void AddMarkerForSite(GMapHIVPatientsDistributionLayer gMapHIVDistributionLayer, HIVPatientReportSiteMarkerInfo site)
         {
-            var siteLayer = gMapSiteLayer.HIVPatientsDistributionLayer;
+            var hivDistributionLayer = gMapHIVDistributionLayer.HIVPatientsDistributionLayer;
             // Only the patient distribution layer passes its colour to the factory. The colour is
             // taken once, when the marker is created.
-            var gmapMarker = _markersFactory.GetHIVPatientsDistributionReportMarker(siteLayer.MarkerColor, site);
-            gMapSiteLayer.Markers.Add(new GMapHIVPatientsDistributionMarker(site, gmapMarker));
-            if (siteLayer.IsEnabled)
+            var gmapMarker = _markersFactory.GetHIVPatientsDistributionReportMarker(hivDistributionLayer.MarkerColor, site);
+            gMapHIVDistributionLayer.Markers.Add(new GMapHIVPatientsDistributionMarker(site, gmapMarker));
+            if (hivDistributionLayer.IsEnabled)
                 _markers.Add(gmapMarker);
         }
 
         private void HIVPatientsDistributionLayerPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            var siteLayer = (IHIVPatientsDistributionLayer)sender;
-            var gMapSiteLayer = _gMapHIVPatientsDistributionLayers.Find(s => s.HIVPatientsDistributionLayer.Equals(siteLayer));
-            if (gMapSiteLayer == null)
+            var hivDistributionLayer = (IHIVPatientsDistributionLayer)sender;
+            var gMapHIVDistributionLayer = _gMapHIVPatientsDistributionLayers.Find(s => s.HIVPatientsDistributionLayer.Equals(hivDistributionLayer));
+            if (gMapHIVDistributionLayer == null)
                 return;
 
             switch (e.PropertyName)
@@ -688,22 +686,22 @@ namespace FenleZa.LabEQIP.Desktop.View.Controls.MapSync
                 case "HasChanges":
                     return;
                 case "IsEnabled":
-                    if (siteLayer.IsEnabled)
-                        foreach (var marker in gMapSiteLayer.Markers)
+                    if (hivDistributionLayer.IsEnabled)
+                        foreach (var marker in gMapHIVDistributionLayer.Markers)
                             _markers.Add(marker.Marker);
                     else
-                        foreach (var marker in gMapSiteLayer.Markers)
+                        foreach (var marker in gMapHIVDistributionLayer.Markers)
                             _markers.Remove(marker.Marker);
                     InvalidateMap();
                     break;
                 case "SitesInfo":
-                    foreach (var marker in gMapSiteLayer.Markers)
+                    foreach (var marker in gMapHIVDistributionLayer.Markers)
                         _markers.Remove(marker.Marker);
-                    gMapSiteLayer.Markers.Clear();
+                    gMapHIVDistributionLayer.Markers.Clear();
 
-                    foreach (var site in siteLayer.SitesInfo)
-                        AddMarkerForSite(gMapSiteLayer, site);
-                    if (siteLayer.IsEnabled)
+                    foreach (var site in hivDistributionLayer.SitesInfo)
+                        AddMarkerForSite(gMapHIVDistributionLayer, site);
+                    if (hivDistributionLayer.IsEnabled)
                         InvalidateMap();
                     break;
                 // Other property changes are ignored, so changing a report layer's colour or
@@ -731,11 +729,11 @@ namespace FenleZa.LabEQIP.Desktop.View.Controls.MapSync
                 InvalidateMap();
         }
 
-        public void Remove(IEquipmentUtilizationLayer siteLayer)
+        public void Remove(IEquipmentUtilizationLayer equipmentUtilizationLayer)
         {
-            siteLayer.PropertyChanged -= EquipmentUtilizationLayerPropertyChanged;
+            equipmentUtilizationLayer.PropertyChanged -= EquipmentUtilizationLayerPropertyChanged;
 
-            var layer = _gMapEquipmentUtilizationLayers.Find(s => s.EquipmentUtilizationLayer.Equals(siteLayer));
+            var layer = _gMapEquipmentUtilizationLayers.Find(s => s.EquipmentUtilizationLayer.Equals(equipmentUtilizationLayer));
             foreach (var marker in layer.Markers)
                 _markers.Remove(marker.Marker);
 
@@ -744,20 +742,20 @@ namespace FenleZa.LabEQIP.Desktop.View.Controls.MapSync
             InvalidateMap();
         }
 
-        private void AddMarkerForSite(GMapEquipmentUtilizationLayer gMapSiteLayer, EquipmentUtilizationReportSiteMarkerInfo site)
+        private void AddMarkerForSite(GMapEquipmentUtilizationLayer gMapEquipmentUtilizationLayer, EquipmentUtilizationReportSiteMarkerInfo site)
         {
-            var siteLayer = gMapSiteLayer.EquipmentUtilizationLayer;
+            var equipmentUtilizationLayer = gMapEquipmentUtilizationLayer.EquipmentUtilizationLayer;
             // The equipment utilization marker is built from the site info alone.
             var gmapMarker = _markersFactory.GetEquipmentUtilizationReportMarker(site);
-            gMapSiteLayer.Markers.Add(new GMapEquipmentUtilizationMarker(site, gmapMarker));
-            if (siteLayer.IsEnabled)
+            gMapEquipmentUtilizationLayer.Markers.Add(new GMapEquipmentUtilizationMarker(site, gmapMarker));
+            if (equipmentUtilizationLayer.IsEnabled)
                 _markers.Add(gmapMarker);
         }
 
         private void EquipmentUtilizationLayerPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            var siteLayer = (IEquipmentUtilizationLayer)sender;
-            var gMapEquipmentUtilizationLayer = _gMapEquipmentUtilizationLayers.Find(s => s.EquipmentUtilizationLayer.Equals(siteLayer));
+            var equipmentUtilizationLayer = (IEquipmentUtilizationLayer)sender;
+            var gMapEquipmentUtilizationLayer = _gMapEquipmentUtilizationLayers.Find(s => s.EquipmentUtilizationLayer.Equals(equipmentUtilizationLayer));
             if (gMapEquipmentUtilizationLayer == null)
                 return;
 
@@ -767,7 +765,7 @@ namespace FenleZa.LabEQIP.Desktop.View.Controls.MapSync
                 case "HasChanges":
                     return;
                 case "IsEnabled":
-                    if (siteLayer.IsEnabled)
+                    if (equipmentUtilizationLayer.IsEnabled)
                         foreach (var marker in gMapEquipmentUtilizationLayer.Markers)
                             _markers.Add(marker.Marker);
                     else
@@ -780,9 +778,9 @@ namespace FenleZa.LabEQIP.Desktop.View.Controls.MapSync
                         _markers.Remove(marker.Marker);
                     gMapEquipmentUtilizationLayer.Markers.Clear();
 
-                    foreach (var site in siteLayer.SitesInfo)
+                    foreach (var site in equipmentUtilizationLayer.SitesInfo)
                         AddMarkerForSite(gMapEquipmentUtilizationLayer, site);
-                    if (siteLayer.IsEnabled)
+                    if (equipmentUtilizationLayer.IsEnabled)
                         InvalidateMap();
                     break;
                 // As for the other report layers, only enabling and a new SitesInfo change what is
@@ -810,11 +808,11 @@ namespace FenleZa.LabEQIP.Desktop.View.Controls.MapSync
                 InvalidateMap();
         }
 
-        public void Remove(IEQAPerformanceLayer siteLayer)
+        public void Remove(IEQAPerformanceLayer eqaPerformanceLayer)
         {
-            siteLayer.PropertyChanged -= EQAPerformanceLayerPropertyChanged;
+            eqaPerformanceLayer.PropertyChanged -= EQAPerformanceLayerPropertyChanged;
 
-            var layer = _gMapEQAPerformanceLayers.Find(s => s.EQAPerformanceLayer.Equals(siteLayer));
+            var layer = _gMapEQAPerformanceLayers.Find(s => s.EQAPerformanceLayer.Equals(eqaPerformanceLayer));
             foreach (var marker in layer.Markers)
                 _markers.Remove(marker.Marker);
 
@@ -823,20 +821,20 @@ namespace FenleZa.LabEQIP.Desktop.View.Controls.MapSync
             InvalidateMap();
         }
 
-        private void AddMarkerForSite(GMapEQAPerformanceLayer gMapSiteLayer, EQAPerformanceReportSiteMarkerInfo site)
+        private void AddMarkerForSite(GMapEQAPerformanceLayer gMapEqaPerformanceLayer, EQAPerformanceReportSiteMarkerInfo site)
         {
-            var siteLayer = gMapSiteLayer.EQAPerformanceLayer;
+            var eqaPerformanceLayer = gMapEqaPerformanceLayer.EQAPerformanceLayer;
             // The performance marker is built from the site info alone.
             var gmapMarker = _markersFactory.GetEQAPerformanceReportMarker(site);
-            gMapSiteLayer.Markers.Add(new GMapEQAPerformanceMarker(site, gmapMarker));
-            if (siteLayer.IsEnabled)
+            gMapEqaPerformanceLayer.Markers.Add(new GMapEQAPerformanceMarker(site, gmapMarker));
+            if (eqaPerformanceLayer.IsEnabled)
                 _markers.Add(gmapMarker);
         }
 
         private void EQAPerformanceLayerPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            var siteLayer = (IEQAPerformanceLayer)sender;
-            var gMapEqaPerformanceLayer = _gMapEQAPerformanceLayers.Find(s => s.EQAPerformanceLayer.Equals(siteLayer));
+            var eqaPerformanceLayer = (IEQAPerformanceLayer)sender;
+            var gMapEqaPerformanceLayer = _gMapEQAPerformanceLayers.Find(s => s.EQAPerformanceLayer.Equals(eqaPerformanceLayer));
             if (gMapEqaPerformanceLayer == null)
                 return;
 
@@ -846,7 +844,7 @@ namespace FenleZa.LabEQIP.Desktop.View.Controls.MapSync
                 case "HasChanges":
                     return;
                 case "IsEnabled":
-                    if (siteLayer.IsEnabled)
+                    if (eqaPerformanceLayer.IsEnabled)
                         foreach (var marker in gMapEqaPerformanceLayer.Markers)
                             _markers.Add(marker.Marker);
                     else
@@ -859,9 +857,9 @@ namespace FenleZa.LabEQIP.Desktop.View.Controls.MapSync
                         _markers.Remove(marker.Marker);
                     gMapEqaPerformanceLayer.Markers.Clear();
 
-                    foreach (var site in siteLayer.SitesInfo)
+                    foreach (var site in eqaPerformanceLayer.SitesInfo)
                         AddMarkerForSite(gMapEqaPerformanceLayer, site);
-                    if (siteLayer.IsEnabled)
+                    if (eqaPerformanceLayer.IsEnabled)
                         InvalidateMap();
                     break;
                 default:

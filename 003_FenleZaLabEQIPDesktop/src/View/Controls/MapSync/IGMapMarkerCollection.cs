@@ -18,7 +18,7 @@ namespace FenleZa.LabEQIP.Desktop.View.Controls.MapSync
 		void AddRange(IEnumerable<IMapLayer> mapLayers);
 		void Add(IMapLayer mapLayer);
 		/// <summary>
-		/// doInvalidateMap lets batch callers skip a redraw per layer and refresh the map once.
+		/// doInvalidateMap lets batch callers skip a redraw per site layer and refresh the map once.
 		/// </summary>
 		void Add(IMapLayer mapLayer, bool doInvalidateMap);
 		void Remove(IMapLayer mapLayer);

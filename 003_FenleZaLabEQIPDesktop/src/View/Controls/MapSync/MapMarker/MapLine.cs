@@ -96,8 +96,8 @@ namespace FenleZa.LabEQIP.Desktop.View.Controls.MapSync.MapMarker
 
             var arrowTransformGroup = new TransformGroup();
             // The arrow grows with line thickness: thickness 2 gives a scale of 1.2.
-            var lineThickness = LineThickness * 0.3 + 0.6;
-            arrowTransformGroup.Children.Add(new ScaleTransform(lineThickness, lineThickness));
+            var arrowScale = LineThickness * 0.3 + 0.6;
+            arrowTransformGroup.Children.Add(new ScaleTransform(arrowScale, arrowScale));
             arrowTransformGroup.Children.Add(new RotateTransform(angle + 90));
             arrowTransformGroup.Children.Add(new TranslateTransform(midLocation.X, midLocation.Y));
 

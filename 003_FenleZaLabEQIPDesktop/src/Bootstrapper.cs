@@ -225,7 +225,7 @@ namespace FenleZa.LabEQIP.Desktop
 
         private void BackupDatabase()
         {
-            // A second instance still runs the full constructor but skips the backup.
+            // App.OnStartup makes no Bootstrapper in a second instance; the check keeps it from backing up.
             if (AppSingleton.IsSingle)
             {
                 var databaseHelper = SimpleIoc.Default.GetInstance<IDatabaseHelper>();

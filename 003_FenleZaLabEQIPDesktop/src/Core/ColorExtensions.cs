@@ -1,5 +1,5 @@
 using System.Drawing;
-using DatumColor = System.Windows.Media.Color;
+using MediaColor = System.Windows.Media.Color;
 
 namespace FenleZa.LabEQIP.Desktop.Core
 {
@@ -8,7 +8,7 @@ namespace FenleZa.LabEQIP.Desktop.Core
         /// <summary>
         /// Copies all four channels, alpha included, so transparency is kept.
         /// </summary>
-        public static Color ConvertToDrawingColor(this DatumColor color)
+        public static Color ConvertToDrawingColor(this MediaColor color)
         {
             return Color.FromArgb(color.A, color.R, color.G, color.B);
         }

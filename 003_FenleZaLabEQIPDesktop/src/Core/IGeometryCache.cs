@@ -5,7 +5,7 @@ namespace FenleZa.LabEQIP.Desktop.Core
 	public interface IGeometryCache
 	{
 		/// <summary>
-		/// Supplies a Geometry for a shape name at a given size.
+		/// Supplies a Geometry for WPF path markup at a given size.
 		/// </summary>
 		Geometry GetGeometry(string shape, double size);
 	}

@@ -111,12 +111,10 @@ namespace FenleZa.LabEQIP.Desktop.Services
             // opposite.
             var y = Math.Sqrt(Math.Pow(cosLat2 * sinDeltaLng, 2) + Math.Pow(cosLat1 * sinLat2 - sinLat1 * cosLat2 * cosDeltaLng, 2));
             var x = sinLat1 * sinLat2 + cosLat1 * cosLat2 * cosDeltaLng;
-            var ad = Math.Atan2(y, x);
+            var centralAngle = Math.Atan2(y, x);
             // Multiplies by an earth radius of about 6372.795 km and the road circuity factor,
             // then rounds to 3 places.
-            var dist = Math.Round(ad * UniversalConsts.EarthRadius * circuityFactor, 3);
-
-            return dist;
+            return Math.Round(centralAngle * UniversalConsts.EarthRadius * circuityFactor, 3);
         }
 
         public double GetDistance(IPoint a, IPoint b, double circuityFactor)
@@ -140,19 +138,15 @@ namespace FenleZa.LabEQIP.Desktop.Services
         {
             // TimeSpan ticks are 100 ns, so one hour is 36,000,000,000 ticks. For example, 120 km
             // at 60 km/h gives 72,000,000,000 ticks.
-            const long ticksInHour = 36000000000;
             // A speed of 0 makes the result infinite, and Convert.ToInt64 then throws
             // OverflowException.
-            var time = Convert.ToInt64((distance / speed) * ticksInHour);
-            return time;
+            return Convert.ToInt64((distance / speed) * TimeSpan.TicksPerHour);
         }
 
         public long GetTime(double lat1, double lng1, double lat2, double lng2, double circuityFactor, double speed)
         {
             var distance = GetDistance(lat1, lng1, lat2, lng2, circuityFactor);
-            var time = GetTime(distance, speed);
-
-            return time;
+            return GetTime(distance, speed);
         }
 
         public long GetTime(ISite a, ISite b, double circuityFactor, double speed)

@@ -74,7 +74,7 @@ namespace FenleZa.LabEQIP.Desktop.Services
         }
 
         /// <summary>
-        /// Создаёт пустой шаблон кнфигурации оборудования.
+        /// Создаёт пустой шаблон конфигурации оборудования.
         /// </summary>
         public void ExcelTemplate(string fileName)
         {
@@ -92,7 +92,7 @@ namespace FenleZa.LabEQIP.Desktop.Services
         /// <summary>
         /// Выполняет импорт мастер-данных из файла с указанным именем.
         /// </summary>
-        /// <param name="errorFilePath">Полный цуткуказанного файла</param>
+        /// <param name="errorFilePath">Полный путь к копии файла с отмеченными ошибками; пустая строка при успехе</param>
         public bool ExcelImport(string fileName, out string errorFilePath)
         {
             bool result = Import(fileName);
@@ -150,8 +150,7 @@ namespace FenleZa.LabEQIP.Desktop.Services
             {
                 list.Add(new KeyValuePair<DateTime, string>(GetDate(filename), filename));
             }
-            var result = list.OrderByDescending(kv => kv.Key).Select(kv => kv.Value).ToList();
-            return result;
+            return list.OrderByDescending(kv => kv.Key).Select(kv => kv.Value).ToList();
         }
 
         /// <summary>
@@ -180,16 +179,15 @@ namespace FenleZa.LabEQIP.Desktop.Services
         /// <summary>
         /// Возвращает новое имя файла БД для бэкапа в каталоге указанном в параметре.
         /// </summary>
-        private string GetNewDatabaseFileName(string backupFolder, string today)
+        private string GetNewDatabaseFileName(string backupFolder, string stamp)
         {
             string sourceFile = Path.GetFileName(_dbFilePath);
             string extension = Path.GetExtension(sourceFile);
             // Puts the stamp before the extension, for example "data.db" becomes "data(stamp).db".
             // IndexOf finds the first match, so the stamp goes earlier if the extension text also
             // appears earlier in the name.
-            string newFile = sourceFile.Insert(sourceFile.IndexOf(extension), string.Format("({0})", today));
-            string targetFileName = Path.Combine(backupFolder, newFile);
-            return targetFileName;
+            string newFile = sourceFile.Insert(sourceFile.IndexOf(extension), string.Format("({0})", stamp));
+            return Path.Combine(backupFolder, newFile);
         }
 
         private bool Export(string fileName, bool isEmpty = false)

@@ -33,7 +33,7 @@ namespace FenleZa.LabEQIP.Desktop.Services
         public event EventHandler<TestTypeSolvingEventArgs> TestTypeSolvingChanged;
 
         public OptimizationService(ISettingsManager settingsManager, ICalculations calculations,
-            IEnumerable<Site> sites, IEnumerable<TransitTimeOverride> timeStatistics)
+            IEnumerable<Site> sites, IEnumerable<TransitTimeOverride> transitTimeOverrides)
         {
             _settingsManager = settingsManager;
             _calculations = calculations;
@@ -46,7 +46,7 @@ namespace FenleZa.LabEQIP.Desktop.Services
 
             // An override naming a site without coordinates has no points to join and is left out.
             // The query runs lazily, so _points must already be filled when the solver enumerates it.
-            var relations = timeStatistics.Where(t => t.Site1.IsGeocoded && t.Site2.IsGeocoded).Select(ConvertToRelation);
+            var relations = transitTimeOverrides.Where(t => t.Site1.IsGeocoded && t.Site2.IsGeocoded).Select(ConvertToRelation);
             var cutoffTicks = TimeSpanConverter.ConvertToTimeSpan(_settingsManager.Optimization_CutOff).Ticks;
 
             _gapSolver = new GapSolver(_calculations, _settingsManager.Optimization_CircuityFactor,

@@ -50,18 +50,17 @@ namespace FenleZa.LabEQIP.Desktop.Services
             // When width equals height, the else branch runs and the offset is 0.
             if (width > height)
             {
-                var tmpVal = (Int32)height;
-                rect = new Int32Rect((Int32)((width - tmpVal) / 2), 0, tmpVal, tmpVal);
+                var side = (Int32)height;
+                rect = new Int32Rect((Int32)((width - side) / 2), 0, side, side);
             }
             else
             {
-                var tmpVal = (Int32)width;
-                rect = new Int32Rect(0, (Int32)((height - tmpVal) / 2), tmpVal, tmpVal);
+                var side = (Int32)width;
+                rect = new Int32Rect(0, (Int32)((height - side) / 2), side, side);
             }
 
             var fullBitmap = GetScreenshot(source);
-            var result = new CroppedBitmap(fullBitmap, rect);
-            return result;
+            return new CroppedBitmap(fullBitmap, rect);
         }
 
         /// <summary>
@@ -74,11 +73,11 @@ namespace FenleZa.LabEQIP.Desktop.Services
 
             var thumbnail = BitmapFrame.Create(bitmapSource);
 
-            var pngbe = new PngBitmapEncoder { Frames = { thumbnail } };
+            var encoder = new PngBitmapEncoder { Frames = { thumbnail } };
 
             using (var stream = File.Open(fileName, FileMode.Create, FileAccess.ReadWrite))
             {
-                pngbe.Save(stream);
+                encoder.Save(stream);
             }
 
             return bitmapSource;

@@ -30,7 +30,7 @@ namespace FenleZa.LabEQIP.Desktop.Services.Classification
 
         public event EventHandler<SolveProgressEventArgs> SolveProgressChanged;
         private List<long[]> _timesToClassify;
-        private List<Point> _pointToClassify;
+        private List<Point> _pointsToClassify;
 
         public GapSolver(ICalculations calculations, double circuityFactor, double transportationSpeed, long cutOff, IEnumerable<Relation> pointRelations = null)
         {
@@ -68,7 +68,7 @@ namespace FenleZa.LabEQIP.Desktop.Services.Classification
         public ClassificationResult Classify(IEnumerable<Point> points, IEnumerable<long> clusterThroughputs, int maxIterations = 20)
         {
             Initialize(points, clusterThroughputs);
-            for (var i = 0; i < 2; i++) // i = 0, only calculate distance, i =1 distance and time
+            for (var i = 0; i < 2; i++) // i = 0: nearest centre by time only; i = 1: through the LP
             {
                 var iComplete = 0;
                 do
@@ -78,7 +78,7 @@ namespace FenleZa.LabEQIP.Desktop.Services.Classification
 
                     if (i == 0)
                     {
-                        ClassifyPointsByDistanceOnly();
+                        ClassifyPointsByTimeOnly();
                     }
                     else
                     {
@@ -163,7 +163,7 @@ namespace FenleZa.LabEQIP.Desktop.Services.Classification
             // Working copies keep _times and _points whole, so a point removed here is still timed
             // on the next iteration.
             _timesToClassify = _times.ToList();
-            _pointToClassify = _points.ToList();
+            _pointsToClassify = _points.ToList();
             _unclassifiedPoints.Clear();
 
             for (var i = 0; i < _points.Count; i++)
@@ -171,7 +171,7 @@ namespace FenleZa.LabEQIP.Desktop.Services.Classification
                 // A point stays in the model only if at least one centre lies within the cut-off.
                 if (_times[i].Any(t => t <= _cutOff)) continue;   //if found a centroid suitable
 
-                _pointToClassify.Remove(_points[i]);
+                _pointsToClassify.Remove(_points[i]);
                 _timesToClassify.Remove(_times[i]);
 
                 _unclassifiedPoints.Add(_points[i]);
@@ -187,18 +187,18 @@ namespace FenleZa.LabEQIP.Desktop.Services.Classification
                     Value = _clusters[centroidIndex].MaxWeight
                 };
 
-                for (var pointIndex = 0; pointIndex < _pointToClassify.Count; pointIndex++)
+                for (var pointIndex = 0; pointIndex < _pointsToClassify.Count; pointIndex++)
                 {
                     // Variables are laid out cluster-major: index = cluster × pointsKept + point.
                     // Example: 3 points kept, cluster 1, point 2 gives 5.
-                    var equationIndex = centroidIndex * _pointToClassify.Count + pointIndex;
-                    equation[equationIndex] = _pointToClassify[pointIndex].Weight;
+                    var equationIndex = centroidIndex * _pointsToClassify.Count + pointIndex;
+                    equation[equationIndex] = _pointsToClassify[pointIndex].Weight;
                 }
                 equations.Add(equation);
             }
 
             //Add inequalities to satisfy the classification
-            for (var pointIndex = 0; pointIndex < _pointToClassify.Count; pointIndex++)
+            for (var pointIndex = 0; pointIndex < _pointsToClassify.Count; pointIndex++)
             {
                 //Equation for satisfying the classification of a point
                 var equation = new Equation(_equationSize)
@@ -209,7 +209,7 @@ namespace FenleZa.LabEQIP.Desktop.Services.Classification
 
                 for (var clusterIndex = 0; clusterIndex < _clusters.Count; clusterIndex++)
                 {
-                    var equationIndex = clusterIndex * _pointToClassify.Count + pointIndex;
+                    var equationIndex = clusterIndex * _pointsToClassify.Count + pointIndex;
                     // A centre beyond the cut-off gets coefficient 0, so the "= 1" rule can only
                     // be met by reachable centres.
                     equation[equationIndex] = (_timesToClassify[pointIndex][clusterIndex] > _cutOff) ? 0 : 1;
@@ -219,11 +219,11 @@ namespace FenleZa.LabEQIP.Desktop.Services.Classification
 
             //Add Objective Function
             var objectiveEquation = new Equation(_equationSize, true);
-            for (var pointIndex = 0; pointIndex < _pointToClassify.Count; pointIndex++)
+            for (var pointIndex = 0; pointIndex < _pointsToClassify.Count; pointIndex++)
             {
                 for (var clusterIndex = 0; clusterIndex < _clusters.Count; clusterIndex++)
                 {
-                    var equationIndex = clusterIndex * _pointToClassify.Count + pointIndex;
+                    var equationIndex = clusterIndex * _pointsToClassify.Count + pointIndex;
                     // The cost of each assignment is its travel time.
                     objectiveEquation[equationIndex] = _timesToClassify[pointIndex][clusterIndex];
                 }
@@ -247,13 +247,13 @@ namespace FenleZa.LabEQIP.Desktop.Services.Classification
                 if (result[i].CompareTo(1) != 0) continue;
 
                 // Decoding must mirror the cluster-major layout used in CreateEquations.
-                var clusterIndex = i / _pointToClassify.Count;
-                var pointIndex = i % _pointToClassify.Count;
+                var clusterIndex = i / _pointsToClassify.Count;
+                var pointIndex = i % _pointsToClassify.Count;
 
-                _clusters[clusterIndex].Items.Add(_pointToClassify[pointIndex]);
+                _clusters[clusterIndex].Items.Add(_pointsToClassify[pointIndex]);
             }
             // A point left in no cluster is unclassified, as are those beyond the cut-off.
-            _unclassifiedPoints.AddRange(_pointToClassify.Where(p => !_clusters.Any(c => c.Items.Contains(p))));
+            _unclassifiedPoints.AddRange(_pointsToClassify.Where(p => !_clusters.Any(c => c.Items.Contains(p))));
             Debug.WriteLine(StringResources.Optimization_ReturnCode + returnCode);
         }
 
@@ -285,7 +285,7 @@ namespace FenleZa.LabEQIP.Desktop.Services.Classification
             return initialPoints;
         }
 
-        private void ClassifyPointsByDistanceOnly()
+        private void ClassifyPointsByTimeOnly()
         {
             _clusters.ForEach(c => c.Clear());
 
@@ -329,8 +329,8 @@ namespace FenleZa.LabEQIP.Desktop.Services.Classification
             var clustersList = _clusters.ToList();
             for (var i = 0; i < _clusters.Count; i++)
             {
-                var maxCapacity = clustersList.Max(c => c.TotalWeight);
-                var cluster = clustersList.FirstOrDefault(c => c.TotalWeight == maxCapacity);
+                var maxWeight = clustersList.Max(c => c.TotalWeight);
+                var cluster = clustersList.FirstOrDefault(c => c.TotalWeight == maxWeight);
                 if (cluster == null) continue;
                 var throughput = throughputsList.Max();
                 cluster.MaxWeight = throughput;

@@ -59,8 +59,9 @@ namespace FenleZa.LabEQIP.Desktop.Services.Clipboard
         public ClipboardManager()
         {
             // Keys must be the exact entity type, since lookup uses typeof(TEntity) and a base or
-            // derived type will not match.
-            var excelSerializers = new Dictionary<Type, Object>
+            // derived type will not match. The map is built once per manager and never changed
+            // afterwards.
+            _excelSerializers = new Dictionary<Type, Object>
             {
                 {
                     typeof (Equipment), new EquipmentExcelSerializer()
@@ -96,9 +97,6 @@ namespace FenleZa.LabEQIP.Desktop.Services.Clipboard
                     typeof(TransitTimeOverride), new TransitTimeOverrideExcelSerializer()
                 }
             };
-
-            // The map is built once per manager and never changed afterwards.
-            _excelSerializers = excelSerializers;
         }
 
         public IEnumerable<TEntity> GetEntities<TEntity>()

@@ -16,33 +16,33 @@ namespace FenleZa.LabEQIP.Desktop.Services.Clipboard
             var enumerator = fields.GetEnumerator();
             enumerator.Reset();
 
-            var equipment = CSObject<CountryHrRequirement>.New();
+            var countryHrRequirement = CSObject<CountryHrRequirement>.New();
 
-            equipment.FacilityLevel = GetNext<FacilityLevel>(enumerator);
-            if (equipment.FacilityLevel == null)
+            countryHrRequirement.FacilityLevel = GetNext<FacilityLevel>(enumerator);
+            if (countryHrRequirement.FacilityLevel == null)
                 return null;
 
             // A missing or unreadable count becomes zero, so blank cells paste as zero staff
             // rather than skipping the row.
-            equipment.PhlebotomistHealthCareAuxiliary = GetNextInt(enumerator).GetValueOrDefault();
+            countryHrRequirement.PhlebotomistHealthCareAuxiliary = GetNextInt(enumerator).GetValueOrDefault();
 
-            equipment.LabAssistant = GetNextInt(enumerator).GetValueOrDefault();
+            countryHrRequirement.LabAssistant = GetNextInt(enumerator).GetValueOrDefault();
 
-            equipment.LabTechnician = GetNextInt(enumerator).GetValueOrDefault();
+            countryHrRequirement.LabTechnician = GetNextInt(enumerator).GetValueOrDefault();
 
-            equipment.LabScientist = GetNextInt(enumerator).GetValueOrDefault();
+            countryHrRequirement.LabScientist = GetNextInt(enumerator).GetValueOrDefault();
 
-            equipment.LabQA = GetNextInt(enumerator).GetValueOrDefault();
+            countryHrRequirement.LabQA = GetNextInt(enumerator).GetValueOrDefault();
 
-            equipment.LabSafety = GetNextInt(enumerator).GetValueOrDefault();
+            countryHrRequirement.LabSafety = GetNextInt(enumerator).GetValueOrDefault();
 
-            equipment.LabLogisticsManager = GetNextInt(enumerator).GetValueOrDefault();
+            countryHrRequirement.LabLogisticsManager = GetNextInt(enumerator).GetValueOrDefault();
 
-            equipment.Pathologist = GetNextInt(enumerator).GetValueOrDefault();
+            countryHrRequirement.Pathologist = GetNextInt(enumerator).GetValueOrDefault();
 
-            equipment.Consultant = GetNextInt(enumerator).GetValueOrDefault();
+            countryHrRequirement.Consultant = GetNextInt(enumerator).GetValueOrDefault();
 
-            return equipment;
+            return countryHrRequirement;
         }
 
         /// <summary>

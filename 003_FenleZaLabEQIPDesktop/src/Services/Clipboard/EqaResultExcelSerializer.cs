@@ -15,12 +15,12 @@ namespace FenleZa.LabEQIP.Desktop.Services.Clipboard
             var enumerator = fields.GetEnumerator();
             enumerator.Reset();
 
-            var cd4EqaData = CSObject<EqaResult>.New();
+            var eqaResult = CSObject<EqaResult>.New();
 
             // The site is assigned before it is checked, but the object is discarded when it is
             // null.
-            cd4EqaData.Site = GetNext<Site>(enumerator);
-            if (cd4EqaData.Site == null)
+            eqaResult.Site = GetNext<Site>(enumerator);
+            if (eqaResult.Site == null)
                 return null;
 
             // Dates are parsed from text, so the pasted text must be readable by the date parser
@@ -28,141 +28,141 @@ namespace FenleZa.LabEQIP.Desktop.Services.Clipboard
             DateTime? date = GetNextDateTime(enumerator);
             if (!date.HasValue)
                 return null;
-            cd4EqaData.Date = date.Value;
+            eqaResult.Date = date.Value;
 
             // Text columns are taken as they are and may be empty; only the three key columns can
             // reject a row.
-            cd4EqaData.Analyte = GetNextString(enumerator);
+            eqaResult.Analyte = GetNextString(enumerator);
 
-            cd4EqaData.Unit = GetNextString(enumerator);
+            eqaResult.Unit = GetNextString(enumerator);
 
-            cd4EqaData.ReasonCode = GetNextString(enumerator);
+            eqaResult.ReasonCode = GetNextString(enumerator);
 
             Int64? subscriptionId = GetNextLong(enumerator);
             if (!subscriptionId.HasValue)
                 return null;
 
-            cd4EqaData.SubscriptionId = subscriptionId.Value;
+            eqaResult.SubscriptionId = subscriptionId.Value;
 
-            cd4EqaData.Instrument = GetNextString(enumerator);
+            eqaResult.Instrument = GetNextString(enumerator);
 
-            cd4EqaData.Reagent = GetNextString(enumerator);
+            eqaResult.Reagent = GetNextString(enumerator);
 
-            cd4EqaData.Sample = GetNextString(enumerator);
+            eqaResult.Sample = GetNextString(enumerator);
 
             // Numeric columns stay nullable, so a blank cell stays unset instead of becoming zero.
-            cd4EqaData.Result = GetNextDouble(enumerator);
+            eqaResult.Result = GetNextDouble(enumerator);
 
-            cd4EqaData.AP = GetNextString(enumerator);
+            eqaResult.AP = GetNextString(enumerator);
 
-            cd4EqaData.StatisticalOutlier = GetNextString(enumerator);
+            eqaResult.StatisticalOutlier = GetNextString(enumerator);
 
             // Counts are read as 64-bit values to match the nullable long properties.
-            cd4EqaData.ActualResultsCount = GetNextLong(enumerator);
+            eqaResult.ActualResultsCount = GetNextLong(enumerator);
 
-            cd4EqaData.PeerGroupStatisticalCount = GetNextLong(enumerator);
+            eqaResult.PeerGroupStatisticalCount = GetNextLong(enumerator);
 
-            cd4EqaData.PeerGroupMean = GetNextDouble(enumerator);
+            eqaResult.PeerGroupMean = GetNextDouble(enumerator);
 
-            cd4EqaData.PeerGroupSD = GetNextDouble(enumerator);
+            eqaResult.PeerGroupSD = GetNextDouble(enumerator);
 
-            cd4EqaData.PeerGroupCVPercent = GetNextDouble(enumerator);
+            eqaResult.PeerGroupCVPercent = GetNextDouble(enumerator);
 
-            cd4EqaData.PeerGroupCode = GetNextString(enumerator);
+            eqaResult.PeerGroupCode = GetNextString(enumerator);
 
-            cd4EqaData.Grade = GetNextString(enumerator);
+            eqaResult.Grade = GetNextString(enumerator);
 
-            cd4EqaData.Score = GetNextDouble(enumerator);
+            eqaResult.Score = GetNextDouble(enumerator);
 
-            cd4EqaData.EvaluationCriteriaStatisticalCount = GetNextLong(enumerator);
+            eqaResult.EvaluationCriteriaStatisticalCount = GetNextLong(enumerator);
 
-            cd4EqaData.EvaluationCriteriaPI = GetNextDouble(enumerator);
+            eqaResult.EvaluationCriteriaPI = GetNextDouble(enumerator);
 
-            cd4EqaData.EvaluationCriteriaTarget = GetNextDouble(enumerator);
+            eqaResult.EvaluationCriteriaTarget = GetNextDouble(enumerator);
 
-            cd4EqaData.EvaluationCriteriaLimit = GetNextDouble(enumerator);
+            eqaResult.EvaluationCriteriaLimit = GetNextDouble(enumerator);
 
-            cd4EqaData.EvaluationCriteriaSD = GetNextDouble(enumerator);
+            eqaResult.EvaluationCriteriaSD = GetNextDouble(enumerator);
 
-            cd4EqaData.EvaluationCriteriaCVPercent = GetNextDouble(enumerator);
+            eqaResult.EvaluationCriteriaCVPercent = GetNextDouble(enumerator);
 
-            cd4EqaData.EvaluationCriteriaSDI = GetNextDouble(enumerator);
+            eqaResult.EvaluationCriteriaSDI = GetNextDouble(enumerator);
 
-            cd4EqaData.EvaluationCriteriaLowerLimit = GetNextDouble(enumerator);
+            eqaResult.EvaluationCriteriaLowerLimit = GetNextDouble(enumerator);
 
-            cd4EqaData.EvaluationCriteriaUpperLimit = GetNextDouble(enumerator);
+            eqaResult.EvaluationCriteriaUpperLimit = GetNextDouble(enumerator);
 
-            return cd4EqaData;
+            return eqaResult;
         }
 
         /// <summary>
         /// Column order here must match ConstructEntity exactly; inserting or moving a column
         /// shifts every later field on paste.
         /// </summary>
-        protected override IEnumerable<String> GetFields(EqaResult cd4EqaData)
+        protected override IEnumerable<String> GetFields(EqaResult eqaResult)
         {
-            yield return cd4EqaData.Site.Name;
+            yield return eqaResult.Site.Name;
 
             // The short date format follows the current culture, so the same culture is needed to
             // read it back.
-            yield return cd4EqaData.Date.ToShortDateString();
+            yield return eqaResult.Date.ToShortDateString();
 
-            yield return cd4EqaData.Analyte;
+            yield return eqaResult.Analyte;
 
-            yield return cd4EqaData.Unit;
+            yield return eqaResult.Unit;
 
-            yield return cd4EqaData.ReasonCode;
+            yield return eqaResult.ReasonCode;
 
-            yield return cd4EqaData.SubscriptionId.ToString();
+            yield return eqaResult.SubscriptionId.ToString();
 
-            yield return cd4EqaData.Instrument;
+            yield return eqaResult.Instrument;
 
-            yield return cd4EqaData.Reagent;
+            yield return eqaResult.Reagent;
 
-            yield return cd4EqaData.Sample;
+            yield return eqaResult.Sample;
 
             // Unset numbers are written as empty cells so they stay unset when pasted back.
-            yield return cd4EqaData.Result.HasValue ? cd4EqaData.Result.ToString() : string.Empty;
+            yield return eqaResult.Result.HasValue ? eqaResult.Result.ToString() : string.Empty;
 
-            yield return cd4EqaData.AP;
+            yield return eqaResult.AP;
 
-            yield return cd4EqaData.StatisticalOutlier;
+            yield return eqaResult.StatisticalOutlier;
 
-            yield return cd4EqaData.ActualResultsCount.HasValue ? cd4EqaData.ActualResultsCount.ToString() : String.Empty;
+            yield return eqaResult.ActualResultsCount.HasValue ? eqaResult.ActualResultsCount.ToString() : String.Empty;
 
-            yield return cd4EqaData.PeerGroupStatisticalCount.HasValue ? cd4EqaData.PeerGroupStatisticalCount.ToString() : String.Empty;
+            yield return eqaResult.PeerGroupStatisticalCount.HasValue ? eqaResult.PeerGroupStatisticalCount.ToString() : String.Empty;
 
-            yield return cd4EqaData.PeerGroupMean.HasValue ? cd4EqaData.PeerGroupMean.ToString() : String.Empty;
+            yield return eqaResult.PeerGroupMean.HasValue ? eqaResult.PeerGroupMean.ToString() : String.Empty;
 
-            yield return cd4EqaData.PeerGroupSD.HasValue ? cd4EqaData.PeerGroupSD.ToString() : String.Empty;
+            yield return eqaResult.PeerGroupSD.HasValue ? eqaResult.PeerGroupSD.ToString() : String.Empty;
 
-            yield return cd4EqaData.PeerGroupCVPercent.HasValue ? cd4EqaData.PeerGroupCVPercent.ToString() : String.Empty;
+            yield return eqaResult.PeerGroupCVPercent.HasValue ? eqaResult.PeerGroupCVPercent.ToString() : String.Empty;
 
-            yield return cd4EqaData.PeerGroupCode;
+            yield return eqaResult.PeerGroupCode;
 
-            yield return cd4EqaData.Grade;
+            yield return eqaResult.Grade;
 
-            yield return cd4EqaData.Score.HasValue ? cd4EqaData.Score.ToString() : String.Empty;
+            yield return eqaResult.Score.HasValue ? eqaResult.Score.ToString() : String.Empty;
 
-            yield return cd4EqaData.EvaluationCriteriaStatisticalCount.HasValue
-                ? cd4EqaData.EvaluationCriteriaStatisticalCount.ToString()
+            yield return eqaResult.EvaluationCriteriaStatisticalCount.HasValue
+                ? eqaResult.EvaluationCriteriaStatisticalCount.ToString()
                 : String.Empty;
 
-            yield return cd4EqaData.EvaluationCriteriaPI.HasValue ? cd4EqaData.EvaluationCriteriaPI.ToString() : String.Empty;
+            yield return eqaResult.EvaluationCriteriaPI.HasValue ? eqaResult.EvaluationCriteriaPI.ToString() : String.Empty;
 
-            yield return cd4EqaData.EvaluationCriteriaTarget.HasValue ? cd4EqaData.EvaluationCriteriaTarget.ToString() : String.Empty;
+            yield return eqaResult.EvaluationCriteriaTarget.HasValue ? eqaResult.EvaluationCriteriaTarget.ToString() : String.Empty;
 
-            yield return cd4EqaData.EvaluationCriteriaLimit.HasValue ? cd4EqaData.EvaluationCriteriaLimit.ToString() : String.Empty;
+            yield return eqaResult.EvaluationCriteriaLimit.HasValue ? eqaResult.EvaluationCriteriaLimit.ToString() : String.Empty;
 
-            yield return cd4EqaData.EvaluationCriteriaSD.HasValue ? cd4EqaData.EvaluationCriteriaSD.ToString() : String.Empty;
+            yield return eqaResult.EvaluationCriteriaSD.HasValue ? eqaResult.EvaluationCriteriaSD.ToString() : String.Empty;
 
-            yield return cd4EqaData.EvaluationCriteriaCVPercent.HasValue ? cd4EqaData.EvaluationCriteriaCVPercent.ToString() : String.Empty;
+            yield return eqaResult.EvaluationCriteriaCVPercent.HasValue ? eqaResult.EvaluationCriteriaCVPercent.ToString() : String.Empty;
 
-            yield return cd4EqaData.EvaluationCriteriaSDI.HasValue ? cd4EqaData.EvaluationCriteriaSDI.ToString() : String.Empty;
+            yield return eqaResult.EvaluationCriteriaSDI.HasValue ? eqaResult.EvaluationCriteriaSDI.ToString() : String.Empty;
 
-            yield return cd4EqaData.EvaluationCriteriaLowerLimit.HasValue ? cd4EqaData.EvaluationCriteriaLowerLimit.ToString() : String.Empty;
+            yield return eqaResult.EvaluationCriteriaLowerLimit.HasValue ? eqaResult.EvaluationCriteriaLowerLimit.ToString() : String.Empty;
 
-            yield return cd4EqaData.EvaluationCriteriaUpperLimit.HasValue ? cd4EqaData.EvaluationCriteriaUpperLimit.ToString() : String.Empty;
+            yield return eqaResult.EvaluationCriteriaUpperLimit.HasValue ? eqaResult.EvaluationCriteriaUpperLimit.ToString() : String.Empty;
         }
     }
 }

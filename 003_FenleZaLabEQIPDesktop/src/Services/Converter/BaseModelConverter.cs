@@ -60,8 +60,8 @@ namespace FenleZa.LabEQIP.Desktop.Services.Converter
 		{
 			// Attaches the converter to T for TypeDescriptor, which export and import use to find
 			// converters.
-			var booleanTypeAttribute = new TypeConverterAttribute(typeof(TC));
-			TypeDescriptor.AddAttributes(typeof (T), booleanTypeAttribute);
+			var converterAttribute = new TypeConverterAttribute(typeof(TC));
+			TypeDescriptor.AddAttributes(typeof (T), converterAttribute);
 		}
 		#endregion Methods
 	}

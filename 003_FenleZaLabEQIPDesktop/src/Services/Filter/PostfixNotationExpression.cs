@@ -89,8 +89,6 @@ namespace FenleZa.LabEQIP.Desktop.Services.Filter
                 for (; (i < input.Length) && Char.IsWhiteSpace(input[i]); i++)
                 {
                 }
-
-                tmpToken = null;
             }
         }
 

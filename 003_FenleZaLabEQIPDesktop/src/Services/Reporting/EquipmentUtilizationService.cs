@@ -115,8 +115,8 @@ namespace FenleZa.LabEQIP.Desktop.Services.Reporting {
                     testSite.AssignedSites = sites;
                     // Null when the test type id is absent from the cache; that null is passed on
                     // to the load calculation.
-                    var testType1 = _testTypes.FirstOrDefault(t => t.Id == testSite.TestTypeId);
-                    testSite.CurrentLoad = _calculations.GetTestSiteCurrentLoad(sites, testType1);
+                    var siteTestType = _testTypes.FirstOrDefault(t => t.Id == testSite.TestTypeId);
+                    testSite.CurrentLoad = _calculations.GetTestSiteCurrentLoad(sites, siteTestType);
                     testSite.TotalMaxThroughput = _calculations.GetTestSiteTotalMaxThroughput(testSite.MonthUsage, equipments);
                     testSite.Utilization = _calculations.GetTestSiteUtilization(testSite.CurrentLoad, testSite.TotalMaxThroughput);
                     testSite.Category = GetCategory(testSite.Utilization);
@@ -146,7 +146,7 @@ namespace FenleZa.LabEQIP.Desktop.Services.Reporting {
         /// </summary>
         public EquipmentUtilizationReportSiteMarkerInfo[] GetSitesInfo(OptimizationRun run, TestType testType) {
 
-            var testSites = run.OptimizationTestSitesInfos.
+            return run.OptimizationTestSitesInfos.
                 Where(ts => (testType == null || ts.TestType == testType.ToString()) && ts.TestSite.IsGeocoded).Select(ts => 
                     new EquipmentUtilizationReportSiteMarkerInfo {
                         Id = ts.Id,
@@ -159,8 +159,6 @@ namespace FenleZa.LabEQIP.Desktop.Services.Reporting {
                         Category = GetCategory(ts.Utilization)
                     }
                  ).ToArray();
-
-            return testSites;
         }
     }
 }

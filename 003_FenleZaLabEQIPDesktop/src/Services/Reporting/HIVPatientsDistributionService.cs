@@ -27,7 +27,7 @@ namespace FenleZa.LabEQIP.Desktop.Services.Reporting {
                 var maxSize = DefaultMaxSize;
                 // When min/max is at most 10/36 the smallest marker keeps size 10; otherwise it is
                 // scaled, e.g. min 50, max 100 gives 18.
-                var minSize = (min / max <= 0.2777777777777778) ? DefaultMinSize : (DefaultMaxSize  * min / max);
+                var minSize = (min / max <= DefaultMinSize / DefaultMaxSize) ? DefaultMinSize : (DefaultMaxSize  * min / max);
 
                 foreach (var site in sites) {
 

@@ -5,6 +5,6 @@ namespace FenleZa.LabEQIP.Desktop.Services.Reporting
 	    /// <summary>
 	    /// true favors value1, false favors value2, null picks neither.
 	    /// </summary>
-	    bool? IsItem1IsBetter(double value1, double value2);
+	    bool? IsItem1Better(double value1, double value2);
     }
 }

@@ -46,14 +46,14 @@ namespace FenleZa.LabEQIP.Desktop.Services.Reporting {
                     CompareDoubles("Average Distance", totals1.AverageDistance, totals2.AverageDistance, DOUBLE_FORMAT, new LowerIsBetterComparisonStrategy()),
                     CompareTimespans("Total Time", totals1.TotalTime, totals2.TotalTime, new LowerIsBetterComparisonStrategy()),
                     CompareTimespans("Average Time", totals1.AverageTime, totals2.AverageTime, new LowerIsBetterComparisonStrategy()),
-                    ComparesRanges("Utilization Range", totals1.UtilizationRange, totals2.UtilizationRange),
+                    CompareRanges("Utilization Range", totals1.UtilizationRange, totals2.UtilizationRange),
                     CompareDoubles("Average Utilization", totals1.AverageUtilization, totals2.AverageUtilization, PERCENT_FORMAT, new UtilizationComparisonStrategy()),
                     CompareDoubles("Coverage", totals1.Coverage, totals2.Coverage, PERCENT_FORMAT, new HigherIsBetterComparisonStrategy()),
                     CompareDoubles("Unassigned Sites", totals1.UnassignedSites, totals2.UnassignedSites, INTEGER_FORMAT, new LowerIsBetterComparisonStrategy())
             }.ToArray();
         }
 
-        private OutputReportComparisonItem ComparesRanges(string title, UtilizationRange value1, UtilizationRange value2) {
+        private OutputReportComparisonItem CompareRanges(string title, UtilizationRange value1, UtilizationRange value2) {
             var comparisonItem = new OutputReportComparisonItem {
                 Metric = title,
                 Item1Value = value1.ToString(),
@@ -75,7 +75,7 @@ namespace FenleZa.LabEQIP.Desktop.Services.Reporting {
                 Item1Value = string.Format(format, value1),
                 Item2Value = string.Format(format, value2),
                 Difference = string.Format(DIFFERENCE_FORMAT, CalculateDifferenceInPercents(value1, value2)),
-                IsItem1Better = comparisonStrategy.IsItem1IsBetter(value1, value2)
+                IsItem1Better = comparisonStrategy.IsItem1Better(value1, value2)
             };
         }
 
@@ -92,7 +92,7 @@ namespace FenleZa.LabEQIP.Desktop.Services.Reporting {
                 Item1Value = value1,
                 Item2Value = value2,
                 Difference = string.Format(DIFFERENCE_FORMAT, CalculateDifferenceInPercents(value1InTicks, value2InTicks)),
-                IsItem1Better = comparisonStrategy.IsItem1IsBetter(value1InTicks, value2InTicks)
+                IsItem1Better = comparisonStrategy.IsItem1Better(value1InTicks, value2InTicks)
             };
         }
 

@@ -21,7 +21,7 @@ namespace FenleZa.LabEQIP.Desktop.Services.ShpService
         /// Writes the whole layer as one multipoint feature, so many site layers can share one
         /// feature set, each adding a row.
         /// </summary>
-        private void ExportSiteLayer(FeatureSet fs, ISiteLayer siteLayer, string defaultName = "")
+        private void ExportSiteLayer(FeatureSet fs, ISiteLayer siteLayer, string nameSuffix = "")
         {
             // Columns are added only once so repeated calls into the same feature set do not
             // throw.
@@ -38,7 +38,7 @@ namespace FenleZa.LabEQIP.Desktop.Services.ShpService
             f.DataRow.BeginEdit();
             // Name is the layer name plus the suffix, e.g. "Layer1 Sites"; with no suffix a
             // trailing space remains.
-            f.DataRow["Name"] = string.Format("{0} {1}", siteLayer.Name, defaultName);
+            f.DataRow["Name"] = string.Format("{0} {1}", siteLayer.Name, nameSuffix);
             f.DataRow.EndEdit();
         }
 
@@ -49,7 +49,7 @@ namespace FenleZa.LabEQIP.Desktop.Services.ShpService
             mapFeatureSetExport.SaveAs(filePath,true);
         }
 
-        private void ExportLinkLayer(FeatureSet fs, ILinkLayer linkLayer, string defaultName = "")
+        private void ExportLinkLayer(FeatureSet fs, ILinkLayer linkLayer, string nameSuffix = "")
         {
             if (!fs.DataTable.Columns.Contains("Name")) fs.DataTable.Columns.Add(new DataColumn("Name", typeof(string)));
             if (!fs.DataTable.Columns.Contains("Site")) fs.DataTable.Columns.Add(new DataColumn("Site", typeof(string)));
@@ -67,7 +67,7 @@ namespace FenleZa.LabEQIP.Desktop.Services.ShpService
                 });
                 var f = fs.AddFeature(lineString);
                 f.DataRow.BeginEdit();
-                f.DataRow["Name"] = string.Format("{0} {1}", linkLayer.Name, defaultName);
+                f.DataRow["Name"] = string.Format("{0} {1}", linkLayer.Name, nameSuffix);
                 f.DataRow["Site"] = l.Site.Name;
                 f.DataRow["SiteCode"] = l.Site.Code;
                 f.DataRow["TestSite"] = l.TestSite.Name;

@@ -22,10 +22,10 @@ namespace FenleZa.LabEQIP.Desktop.Services.ShpService
 
             var fs = Shapefile.OpenFile(filePath, this);
             // Column list is read once and reused for every feature's metadata.
-            var dt = fs.DataTable.Columns.Cast<DataColumn>().ToList();
+            var columns = fs.DataTable.Columns.Cast<DataColumn>().ToList();
             foreach (var f in fs.Features)
             {
-                var figureShape = RenderShapeOnLayer(dt, f);
+                var figureShape = RenderShapeOnLayer(columns, f);
                 // Features with no non-empty geometry parts are dropped.
                 if (figureShape != null && figureShape.Parts.Any()) lstFigureShape.Add(figureShape);
             }
@@ -33,11 +33,11 @@ namespace FenleZa.LabEQIP.Desktop.Services.ShpService
             return lstFigureShape;
         }
 
-        private FigureShape RenderShapeOnLayer(IEnumerable<DataColumn> dataTable, IFeature feature)
+        private FigureShape RenderShapeOnLayer(IEnumerable<DataColumn> columns, IFeature feature)
         {
             if (feature == null) return null;
 
-            var metaData = GetMetadata(dataTable, feature);
+            var metaData = GetMetadata(columns, feature);
             var figure = new FigureShape(metaData) { Type = feature.FeatureType };
             for (var i = 0; i < feature.NumGeometries; i++)
             {
@@ -64,11 +64,11 @@ namespace FenleZa.LabEQIP.Desktop.Services.ShpService
             return new PointLatLng(point.Y, point.X);
         }
 
-        private Dictionary<string, string> GetMetadata(IEnumerable<DataColumn> dataTable, IFeature feature)
+        private Dictionary<string, string> GetMetadata(IEnumerable<DataColumn> columns, IFeature feature)
         {
             // Empty values are omitted; keys use ColumnName while values are looked up by Caption.
             return
-                dataTable.Select(c => new { Key = c.ColumnName, Value = feature.DataRow[c.Caption].ToString() })
+                columns.Select(c => new { Key = c.ColumnName, Value = feature.DataRow[c.Caption].ToString() })
                     .Where(c => !string.IsNullOrEmpty(c.Value))
                     .ToDictionary(c => c.Key, c => c.Value);
         }

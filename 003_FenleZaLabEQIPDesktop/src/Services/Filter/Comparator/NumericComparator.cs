@@ -13,8 +13,8 @@ namespace FenleZa.LabEQIP.Desktop.Services.Filter.Comparator
         }
 
         /// <summary>
-        /// Filtering by this comparator always tests for equality, whatever operator the base class
-        /// would pick.
+        /// With no operator, a numeric filter tests for equality instead of the base class's
+        /// substring match.
         /// </summary>
         public override bool Compare(object propertyValue, string filterValue)
         {

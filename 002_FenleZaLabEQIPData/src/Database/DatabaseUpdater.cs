@@ -37,8 +37,7 @@ namespace FenleZa.LabEQIP.Data.Database
                 Migration migration in
                     _migrationsProvider.GetMigrationsAfter(dbVersion).OrderBy(m => m.Created))
             {
-                var res = ApplyMigration(migration);
-                if (!res)
+                if (!ApplyMigration(migration))
                     return false;
                 // The version advances after each migration. A failure stops the loop, and the
                 // next start resumes at the failed one without repeating earlier ones.

@@ -85,7 +85,7 @@ namespace FenleZa.LabEQIP.Data.Entities
             }
         }
         /// <summary>
-        /// The interface setters cast, so assigning any ISite that is not an OptimizationSite
+        /// These setters cast, so assigning any ISite that is not an OptimizationSite
         /// throws InvalidCastException.
         /// </summary>
         public ISite TestSite

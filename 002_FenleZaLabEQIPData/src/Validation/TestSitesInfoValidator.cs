@@ -5,7 +5,7 @@ using FenleZa.LabEQIP.Common;
 
 namespace FenleZa.LabEQIP.Data.Validation {
     /// <summary>
-    /// Checks how often a site uses its primary equipment for a test type.
+    /// Requires site, test type and primary equipment; testing days per month must be 0-31.
     /// </summary>
     public class TestSitesInfoValidator : AbstractValidator<TestSitesInfo> {
         public TestSitesInfoValidator() {

@@ -21,13 +21,13 @@ namespace FenleZa.LabEQIP.Data.Validation
 		/// Points every unique-property rule at the given list, so uniqueness is judged against
 		/// those records instead of a storage query.
 		/// </summary>
-		public ValidationProcessor(IEnumerable<TEntity> validationContext) : this() {
+		public ValidationProcessor(IEnumerable<TEntity> itemsSource) : this() {
 			foreach (var rule in (AbstractValidator<TEntity>)Validator) {
 				foreach (var propertyValidator in rule.Validators) {
 					var uniquePropertyValidator = propertyValidator as UniquePropertyValidator<TEntity>;
 
 					if (uniquePropertyValidator != null)
-						uniquePropertyValidator.ItemsSource = validationContext;
+						uniquePropertyValidator.ItemsSource = itemsSource;
 				}
 			}
 		}

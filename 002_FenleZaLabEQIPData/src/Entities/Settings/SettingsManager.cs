@@ -203,8 +203,6 @@ namespace FenleZa.LabEQIP.Data.Entities.Settings
             }
             else
             {
-                // Invariant culture keeps stored text readable on any machine; "1.5" would become
-                // "1,5" under some locales and then fail to parse.
                 SetValue(key, value.Value.ToString(CultureInfo.InvariantCulture));
             }
         }
@@ -229,6 +227,8 @@ namespace FenleZa.LabEQIP.Data.Entities.Settings
             }
             else
             {
+                // Invariant culture keeps stored text readable on any machine; "1.5" would become
+                // "1,5" under some locales and then fail to parse.
                 SetValue(key, value.Value.ToString(CultureInfo.InvariantCulture));
             }
         }
@@ -257,9 +257,9 @@ namespace FenleZa.LabEQIP.Data.Entities.Settings
 
         private DateTime? GetDateTime(SettingKey key)
         {
-            var s = GetLong(key);
+            var ticks = GetLong(key);
             // The long is read back as DateTime ticks, mirroring SetDateTime; Kind is not kept.
-            return (s == null) ? (DateTime?)null : new DateTime(s.Value);
+            return (ticks == null) ? (DateTime?)null : new DateTime(ticks.Value);
         }
 
         private void SetDateTime(SettingKey key, DateTime? value)

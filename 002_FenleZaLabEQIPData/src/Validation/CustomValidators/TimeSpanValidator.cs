@@ -11,7 +11,7 @@ namespace FenleZa.LabEQIP.Data.Validation.CustomValidators
 		}
 
 		protected override bool IsValid(PropertyValidatorContext context) {
-			// Any exception from parsing, including a wrong cast, counts as invalid.
+			// Any exception from parsing counts as invalid.
 			var value = (String)context.PropertyValue;
 			try {
 				TimeSpanConverter.ConvertToTimeSpan(value);

@@ -14,11 +14,9 @@ namespace FenleZa.LabEQIP.Data.Validation.CustomValidators
             var equipment = (Equipment)context.InstanceToValidate;
             if (ItemsSource != null)
                 return !ItemsSource.Any(e => e.Name == equipment.Name && Equals(e.TestType, equipment.TestType));
-            Equipment item = null;
             // Another equipment with the same name and test type makes the value invalid; the
             // record's own Id is excluded.
-            item = Equipment.ReadFirst("Id <> @Id and Name = @Name and TestType = @TestType", "@Id", equipment.Id, "@Name", equipment.Name, "@TestType", equipment.TestType);
-            return item == null;
+            return Equipment.ReadFirst("Id <> @Id and Name = @Name and TestType = @TestType", "@Id", equipment.Id, "@Name", equipment.Name, "@TestType", equipment.TestType) == null;
         }
     }
 }

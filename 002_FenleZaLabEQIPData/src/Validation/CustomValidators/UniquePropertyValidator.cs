@@ -32,7 +32,7 @@ namespace FenleZa.LabEQIP.Data.Validation.CustomValidators
                 var propertyInfo = typeof(TEntity).GetProperty(context.PropertyName);
                 // In-memory mode does not exclude the entity itself, and a null property value on
                 // a list item throws.
-                item = ItemsSource.Where(item1 => propertyInfo.GetValue(item1, null).Equals(context.PropertyValue)).DefaultIfEmpty(default(TEntity)).FirstOrDefault();
+                item = ItemsSource.Where(other => propertyInfo.GetValue(other, null).Equals(context.PropertyValue)).DefaultIfEmpty(default(TEntity)).FirstOrDefault();
             }
             return item == null;
 		}

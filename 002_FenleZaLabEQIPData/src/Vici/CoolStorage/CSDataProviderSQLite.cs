@@ -445,13 +445,13 @@ namespace Vici.CoolStorage
         }
         #endregion
 
+        protected override bool SupportsNestedTransactions { get { return false; } }
+        protected override bool SupportsSequences { get { return false; } }
+        protected override bool SupportsMultipleStatements { get { return true; } }
         /// <summary>
         /// Identity values come back in the insert's own command (see BuildInsertSQL), so no
         /// separate identity query is needed.
         /// </summary>
-        protected override bool SupportsNestedTransactions { get { return false; } }
-        protected override bool SupportsSequences { get { return false; } }
-        protected override bool SupportsMultipleStatements { get { return true; } }
         protected override bool RequiresSeperateIdentityGet { get { return false; } }
     }
 }
